@@ -1,0 +1,111 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+
+using JalbeNex.Interfaces;
+using JalbeNex.Models;
+using JalbeNex.Helpers;
+
+using RestSharp;
+
+using Xamarin.Forms;
+
+[assembly: Xamarin.Forms.Dependency (typeof (FentaRo.Droid.DependencyServices.RestWebService_Android))]
+
+namespace FentaRo.Droid.DependencyServices
+{
+	public class RestWebService_Android : IRestWebService
+	{
+		const string JsonMediaType = "application/json";
+		HttpClient httpClient;
+
+		private static string Uri = ServiceUris.MainJsonApiUri;
+
+		/// <summary>
+		/// On any exception the exception message is returned in place of the JSON body, so callers
+		/// cannot tell the two apart by type.
+		/// </summary>
+		public async Task<string> GetJsonString(string AuthToken, string ServiceUri)
+		{
+			try
+			{
+				var client = new RestClient (Uri);
+				var request = new RestRequest (ServiceUri, Method.GET);
+				request.AddHeader("Authorization", "Basic " + AuthToken);
+				var response = (RestResponse)client.Execute(request);
+				var content = response.Content;
+
+				await Task.Run(() =>
+					{
+						DoSomeWork();
+					}
+
+				);
+
+				// If Content is null, the ToString call throws and the catch returns that
+				// exception's message.
+				return content.ToString();
+			}	
+			catch(System.Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
+		public static void DoSomeWork()
+		{
+			
+		}
+
+		/// <summary>
+		/// Sends the image as a multipart form; the bytes field is the given string wrapped in
+		/// square brackets.
+		/// </summary>
+		public static async Task<Boolean> PostImageToPortal(string ByteArrayString, ImageUpload Data, string AuthToken, string UserID)
+		{
+			try
+			{
+				var client = new RestClient (Uri);
+				
+				var request = new RestRequest (ServiceUris.ImagePostUri, Method.POST);
+				request.AddHeader("Content-Type", "multipart/form-data; charset=utf-8");
+				request.AddHeader("Authorization", "Basic " + AuthToken);
+				
+				request.RequestFormat = DataFormat.Json;
+				request.AlwaysMultipartFormData = true;
+
+				request.AddParameter("userId", UserID);
+				request.AddParameter("groupId", 10181);
+				request.AddParameter("sourceFileName", Data.ImageName);
+				request.AddParameter("title", Data.Title);
+				request.AddParameter("description", Data.Description);
+				request.AddParameter("bytes", "[" + ByteArrayString + "]");
+
+				try
+				{
+					var response = (RestResponse)client.Execute (request);
+					var content = response.Content;
+
+					// A body of "0" is treated as failure, and any other body, including an empty
+					// one, as success.
+					return content != "0";
+				}
+				catch(Exception ex)
+				{
+					return false;
+				}
+			}
+			catch(Exception ex)
+			{
+				return false;
+			}
+		}
+
+		HttpClient CreateHttpClient(string AuthorizationToken)
+		{			
+			return httpClient;
+		}
+	}
+}
