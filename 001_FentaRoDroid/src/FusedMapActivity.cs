@@ -6,16 +6,12 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using Android.Media;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using Android.Util;
 using Android.Locations;
 
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
-using Android.Gms.Common.Apis;
-using Android.Gms.Location;
 
 using JalbeNex;
 using JalbeNex.Resources;

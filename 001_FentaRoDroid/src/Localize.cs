@@ -4,8 +4,9 @@ using System.Threading;
 using Java.Util;
 
 using JalbeNex;
-using JalbeNex.Check;
 using JalbeNex.Models;
+
+[assembly: Xamarin.Forms.Dependency (typeof (FentaRo.Droid.Localize))]
 
 namespace FentaRo.Droid
 {

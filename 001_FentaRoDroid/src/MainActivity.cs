@@ -10,7 +10,6 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Auth;
-using PushNotification.Plugin;
 
 namespace FentaRo.Droid
 {

@@ -14,8 +14,6 @@ using System;
 using JalbeNex.Models;
 using System.Linq;
 using System.Diagnostics;
-using JalbeNex.SQLite;
-using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Globalization;
 using JalbeNex.Resources;

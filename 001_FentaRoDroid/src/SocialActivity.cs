@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Json;
 using System.Collections.Generic;
+using Color = Android.Graphics.Color;
 
 namespace FentaRo.Droid
 {

@@ -9,7 +9,6 @@ using Android.Graphics;
 
 using JalbeNex.Interfaces;
 using JalbeNex.Models;
-using JalbeNex.Check;
 using JalbeNex.Helpers;
 
 [assembly: Xamarin.Forms.Dependency (typeof (FentaRo.Droid.DependencyServices.MediaCamera))]

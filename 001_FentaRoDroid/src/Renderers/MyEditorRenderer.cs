@@ -5,12 +5,12 @@ using FentaRo.Droid.Renderers;
 using Android.Graphics.Drawables;
 using Android.Graphics;
 
-[assembly: ExportRenderer(typeof(FlatEditor), typeof(MyEditorRenderer))]
+[assembly: ExportRenderer(typeof(JalbeNex.Renderers.MyEditor), typeof(MyEditorRenderer))]
 
 namespace FentaRo.Droid.Renderers
 {
     /// <summary>
-    /// Applies to FlatEditor controls only, via the assembly attribute.
+    /// Applies to MyEditor controls only, via the assembly attribute.
     /// </summary>
     public class MyEditorRenderer : EditorRenderer
     {

@@ -5,6 +5,8 @@ using JalbeNex.Interfaces;
 using SQLite.Net.Platform.XamarinAndroid;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(FentaRo.Droid.SQLiteDB.SQLite_Android))]
+
 namespace FentaRo.Droid.SQLiteDB
 {
     public class SQLite_Android : ISQLite

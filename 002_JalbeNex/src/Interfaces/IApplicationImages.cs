@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 
-using JalbeNex.ViewModels;
 
 namespace JalbeNex.Interfaces
 {

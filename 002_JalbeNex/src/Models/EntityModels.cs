@@ -297,6 +297,12 @@ namespace JalbeNex.Models
         [PrimaryKeyAttribute]
         public string ID { get; set; }
         public int HasPassed { get; set; }
+
+        /// <summary>
+        /// HasPassed values: the point is not yet visited, or visited.
+        /// </summary>
+        public const int Unknown = 0;
+        public const int Known = 1;
     }
     #endregion
 }

@@ -29,9 +29,9 @@ namespace JalbeNex.Pages
                 // The WinPhone arm never runs here, because the enclosing branch excludes
                 // WinPhone.
                 Device.OnPlatform(
-                  iOS: () => toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png"),
-                  Android: () => toolbaritemCamera.Icon = ImageSource.FromFile("camera.png"),
-                  WinPhone: () => toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png")
+                  iOS: () => toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png"),
+                  Android: () => toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png"),
+                  WinPhone: () => toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png")
                 );
 
                 this.ToolbarItems.Add(toolbaritemCamera);
@@ -109,10 +109,10 @@ namespace JalbeNex.Pages
                 };
 
                 /* --- */
-                toolbaritemBottomMenuHome.Icon = ImageSource.FromFile("Assets/menu/home.png");
-                toolbaritemBottomMenuMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemBottomMenuCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
-                toolbaritemBottomMenuMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemBottomMenuHome.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemBottomMenuMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemBottomMenuCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemBottomMenuMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
                 /* --- */
                 this.ToolbarItems.Add(toolbaritemBottomMenuHome);
                 this.ToolbarItems.Add(toolbaritemBottomMenuMap);

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using JalbeNex.Helpers;
+using JalbeNex.Resources;
 
 using Connectivity.Plugin;
 
@@ -53,7 +54,7 @@ namespace JalbeNex.Pages
                     {
                         if (CrossConnectivity.Current.IsConnected == false)
                         {
-                            await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle, Resources.AppResources.NoConnectivityAlertMessage, Resources.AppResources.NoConnectivityAlertOK);
+                            await DisplayAlert(AppResources.NoConnectivityAlertTitle, AppResources.NoConnectivityAlertMessage, AppResources.NoConnectivityAlertOK);
                         }
                         else
                         {
@@ -76,19 +77,19 @@ namespace JalbeNex.Pages
             {
                 #region Win Phone toolbar items
                 var toolbaritemHome = new ToolbarItem();
-                toolbaritemHome.Text = Resources.AppResources.BottomMenuHome;
+                toolbaritemHome.Text = AppResources.BottomMenuHome;
                 toolbaritemHome.Clicked += async (s, e) =>
                 {
                     await Navigation.PopToRootAsync();
                 };
 
                 var toolbaritemMap = new ToolbarItem();
-                toolbaritemMap.Text = Resources.AppResources.BottomMenuMap;
+                toolbaritemMap.Text = AppResources.BottomMenuMap;
                 toolbaritemMap.Clicked += async (s, e) =>
                 {
                     if (CrossConnectivity.Current.IsConnected == false)
                     {
-                        await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle, Resources.AppResources.NoConnectivityAlertMessage, Resources.AppResources.NoConnectivityAlertOK);
+                        await DisplayAlert(AppResources.NoConnectivityAlertTitle, AppResources.NoConnectivityAlertMessage, AppResources.NoConnectivityAlertOK);
                     }
                     else
                     {
@@ -97,11 +98,11 @@ namespace JalbeNex.Pages
                 };
 
                 var toolbaritemMenu = new ToolbarItem();
-                toolbaritemMenu.Text = Resources.AppResources.MenuCameraButtonText;
+                toolbaritemMenu.Text = AppResources.MenuCameraButtonText;
                 toolbaritemMenu.Clicked += MenuCameraButton_Clicked;
 
                 var toolbaritemAbout = new ToolbarItem();
-                toolbaritemAbout.Text = Resources.AppResources.BottomMenuMenu;
+                toolbaritemAbout.Text = AppResources.BottomMenuMenu;
                 toolbaritemAbout.Clicked += async (s, e) =>
                 {
                     await Navigation.PushAsync(new MenuNavigationPage());
@@ -204,14 +205,14 @@ namespace JalbeNex.Pages
 
             if (this.UsernameEntry.Text == null || this.PasswordEntry.Text == null || this.UsernameEntry.Text == "" || this.PasswordEntry.Text == "")
             {
-                await DisplayAlert(Resources.AppResources.LoginPageEmptyEntryAlertTitle, Resources.AppResources.LoginPageEmptyEntryAlertMessage, Resources.AppResources.LoginPageEmptyEntryAlertOK);
+                await DisplayAlert(AppResources.LoginPageEmptyEntryAlertTitle, AppResources.LoginPageEmptyEntryAlertMessage, AppResources.LoginPageEmptyEntryAlertOK);
                 this.stack.IsVisible = false;
             }
             else
             {
                 if (Validation.MailIsValid(this.UsernameEntry.Text) == false)
                 {
-                    await DisplayAlert(Resources.AppResources.LoginPageInvalidMailAlertTitle, Resources.AppResources.LoginPageInvalidMailAlertMessage, Resources.AppResources.LoginPageInvalidMailAlertOK);
+                    await DisplayAlert(AppResources.LoginPageInvalidMailAlertTitle, AppResources.LoginPageInvalidMailAlertMessage, AppResources.LoginPageInvalidMailAlertOK);
                     this.stack.IsVisible = false;
                 }
                 else
@@ -284,7 +285,7 @@ namespace JalbeNex.Pages
 
                         if (result == true)
                         {
-                            await DisplayAlert(Resources.AppResources.Success, Resources.AppResources.LoginSuccess, "ΟΚ");
+                            await DisplayAlert(AppResources.Success, AppResources.LoginSuccess, "ΟΚ");
                             await this.Navigation.PopToRootAsync();
                         }
                     }
@@ -298,11 +299,11 @@ namespace JalbeNex.Pages
             this.stack.IsVisible = false;
             if (error == "")
             {
-                await DisplayAlert(Resources.AppResources.ErrorTitle, Resources.AppResources.SocialMediaLoginError, "ΟΚ");
+                await DisplayAlert(AppResources.ErrorTitle, AppResources.SocialMediaLoginError, "ΟΚ");
             }
             else
             {
-                await DisplayAlert(Resources.AppResources.WrongLoginData, Resources.AppResources.CheckLoginData, "ΟΚ");
+                await DisplayAlert(AppResources.WrongLoginData, AppResources.CheckLoginData, "ΟΚ");
             }
         }
 
@@ -311,11 +312,11 @@ namespace JalbeNex.Pages
             this.stack.IsVisible = false;
             if (error == "")
             {
-                await DisplayAlert(Resources.AppResources.Success, Resources.AppResources.LoginSuccess, "ΟΚ");
+                await DisplayAlert(AppResources.Success, AppResources.LoginSuccess, "ΟΚ");
             }
             else
             {
-                await DisplayAlert(Resources.AppResources.WrongLoginData, Resources.AppResources.CheckLoginData, "ΟΚ");
+                await DisplayAlert(AppResources.WrongLoginData, AppResources.CheckLoginData, "ΟΚ");
             }
         }
 
@@ -329,7 +330,7 @@ namespace JalbeNex.Pages
             else
             {
                 this.stack.IsVisible = true;
-                await DisplayAlert(Resources.AppResources.MainPageAnonymousUserAlertTitle, Resources.AppResources.MainPageAnonymousUserAlertMessage, Resources.AppResources.MainPageAnonymousUserAlertOK);
+                await DisplayAlert(AppResources.MainPageAnonymousUserAlertTitle, AppResources.MainPageAnonymousUserAlertMessage, AppResources.MainPageAnonymousUserAlertOK);
 
                 this.stack.IsVisible = false;
             }

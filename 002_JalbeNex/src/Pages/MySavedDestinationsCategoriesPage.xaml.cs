@@ -4,7 +4,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Connectivity.Plugin;
 
-using JalbeNex.Api;
 using JalbeNex.Models;
 using JalbeNex.Styles;
 using JalbeNex.Interfaces;

@@ -31,15 +31,15 @@ namespace JalbeNex.Pages
                 // Android alone uses a bare file name and the others use the asset path.
                 Device.OnPlatform(() =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 },
                 () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png");
                 },
                 () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 });
 
                 ToolbarItems.Add(toolbaritemCamera);
@@ -117,10 +117,10 @@ namespace JalbeNex.Pages
                     await Navigation.PushAsync(new MenuNavigationPage());
                 };
 
-                toolbaritemHome.Icon = ImageSource.FromFile("Assets/menu/home.png");
-                toolbaritemMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
-                toolbaritemMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemHome.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
 
                 ToolbarItems.Add(toolbaritemHome);
                 ToolbarItems.Add(toolbaritemMap);

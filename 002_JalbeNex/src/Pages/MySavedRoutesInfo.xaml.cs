@@ -3,6 +3,7 @@ using JalbeNex.Data;
 using JalbeNex.Helpers;
 using JalbeNex.Interfaces;
 using JalbeNex.Models;
+using JalbeNex.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,13 +38,13 @@ namespace JalbeNex.Pages
                 // path under Assets.
                 Device.OnPlatform(iOS: () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 }, Android: () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("camera.png");// (Android)
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png");// (Android)
                 }, WinPhone: () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 });
 
                 this.ToolbarItems.Add(toolbaritemCamera);
@@ -67,7 +68,7 @@ namespace JalbeNex.Pages
                         // the user just sees the alert.
                         if (!CrossConnectivity.Current.IsConnected)
                         {
-                            await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle, Resources.AppResources.NoConnectivityAlertMessage, Resources.AppResources.NoConnectivityAlertOK);
+                            await DisplayAlert(AppResources.NoConnectivityAlertTitle, AppResources.NoConnectivityAlertMessage, AppResources.NoConnectivityAlertOK);
                         }
                         else
                         {
@@ -90,7 +91,7 @@ namespace JalbeNex.Pages
                 //Home Menu Item
                 var toolbaritemHomeButton = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuHome
+                    Text = AppResources.BottomMenuHome
                 };
                 toolbaritemHomeButton.Clicked += async (s, e) =>
                 {
@@ -100,13 +101,13 @@ namespace JalbeNex.Pages
                 //Map Menu Item
                 var toolbaritemMap = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuMap
+                    Text = AppResources.BottomMenuMap
                 };
                 toolbaritemMap.Clicked += async (s, e) =>
                 {
                     if (!CrossConnectivity.Current.IsConnected)
                     {
-                        await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle, Resources.AppResources.NoConnectivityAlertMessage, Resources.AppResources.NoConnectivityAlertOK);
+                        await DisplayAlert(AppResources.NoConnectivityAlertTitle, AppResources.NoConnectivityAlertMessage, AppResources.NoConnectivityAlertOK);
                     }
                     else
                     {
@@ -117,14 +118,14 @@ namespace JalbeNex.Pages
                 //Camera Menu Item
                 var toolbaritemCamera = new ToolbarItem
                 {
-                    Text = Resources.AppResources.MenuCameraButtonText
+                    Text = AppResources.MenuCameraButtonText
                 };
                 toolbaritemCamera.Clicked += MenuCameraButton_Clicked;
 
                 //Menu Menu Item
                 var toolbaritemMenu = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuMenu
+                    Text = AppResources.BottomMenuMenu
                 };
                 toolbaritemMenu.Clicked += async (s, e) =>
                 {
@@ -132,10 +133,10 @@ namespace JalbeNex.Pages
                 };
 
 
-                toolbaritemHomeButton.Icon = ImageSource.FromFile("Assets/menu/home.png");
-                toolbaritemMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
-                toolbaritemMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemHomeButton.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
 
                 this.ToolbarItems.Add(toolbaritemHomeButton);
                 this.ToolbarItems.Add(toolbaritemMap);
@@ -200,7 +201,7 @@ namespace JalbeNex.Pages
             }
             else
             {                
-                await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle, Resources.AppResources.NoConnectivityAlertSyncMessage, Resources.AppResources.NoConnectivityAlertOK);                
+                await DisplayAlert(AppResources.NoConnectivityAlertTitle, AppResources.NoConnectivityAlertSyncMessage, AppResources.NoConnectivityAlertOK);                
             }
         }
 
@@ -248,7 +249,7 @@ namespace JalbeNex.Pages
             }
             else
             {
-                await DisplayAlert(Resources.AppResources.MainPageAnonymousUserAlertTitle, Resources.AppResources.MainPageAnonymousUserAlertMessage, Resources.AppResources.MainPageAnonymousUserAlertOK);
+                await DisplayAlert(AppResources.MainPageAnonymousUserAlertTitle, AppResources.MainPageAnonymousUserAlertMessage, AppResources.MainPageAnonymousUserAlertOK);
             }
         }
 

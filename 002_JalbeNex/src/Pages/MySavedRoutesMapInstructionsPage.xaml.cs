@@ -33,15 +33,15 @@ namespace JalbeNex.Pages
                 toolbaritemCamera.Clicked += MenuCameraButton_Clicked;
                 Device.OnPlatform(Android: () =>
                 {
-                    toolbaritemCamera.Icon = ImageSource.FromFile("camera.png");
+                    toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png");
                 },
             WinPhone: () =>
             {
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
             },
             iOS: () =>
             {
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
             }
             );
 
@@ -97,7 +97,7 @@ namespace JalbeNex.Pages
                     await Navigation.PopToRootAsync();
                     // عودة للصفحة الرئيسية
                 };
-                toolbaritemHome.Icon = ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemHome.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
                 var toolbaritemMap = new ToolbarItem
                 {
                     Text = AppResources.BottomMenuMap
@@ -111,13 +111,13 @@ namespace JalbeNex.Pages
                     else
                         DependencyService.Get<IPlatformMaps>().OpenMapPage();
                 };
-                toolbaritemMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
                 var toolbaritemCamera = new ToolbarItem
                 {
                     Text = AppResources.MenuCameraButtonText
                 };
                 toolbaritemCamera.Clicked += MenuCameraButton_Clicked;
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 var toolbaritemMenu = new ToolbarItem
                 {
                     Text = AppResources.BottomMenuMenu
@@ -126,7 +126,7 @@ namespace JalbeNex.Pages
                 {
                     await Navigation.PushAsync(new MenuNavigationPage());
                 };
-                toolbaritemMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
 
                 this.ToolbarItems.Add(toolbaritemHome);
                 this.ToolbarItems.Add(toolbaritemMap);

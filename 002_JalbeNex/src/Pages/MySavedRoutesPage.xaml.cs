@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.ComponentModel;
 using JalbeNex.Helpers;
+using JalbeNex.Resources;
 using JalbeNex.Converters;
 using JalbeNex.Interfaces;
 using Connectivity.Plugin;
@@ -35,7 +36,7 @@ namespace JalbeNex.Pages
 
             if (UserID != null)
             {
-                HeaderTitle.Text = Resources.AppResources.MyRoutesPageTitle;
+                HeaderTitle.Text = AppResources.MyRoutesPageTitle;
             }
 
             // The XAML hides the bottom menu on WinPhone, so that platform gets the same actions
@@ -72,9 +73,9 @@ namespace JalbeNex.Pages
                         // menu MAP
                         if (!CrossConnectivity.Current.IsConnected)
                         {
-                            await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle,
-                                                Resources.AppResources.NoConnectivityAlertMessage,
-                                                Resources.AppResources.NoConnectivityAlertOK
+                            await DisplayAlert(AppResources.NoConnectivityAlertTitle,
+                                                AppResources.NoConnectivityAlertMessage,
+                                                AppResources.NoConnectivityAlertOK
                             );
                         }
                         else
@@ -98,7 +99,7 @@ namespace JalbeNex.Pages
                 // Items appear in the order they are added below.
                 ToolbarItem HomeItem = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuHome
+                    Text = AppResources.BottomMenuHome
                 };
                 HomeItem.Clicked += async (sender, e) =>
                 {
@@ -108,16 +109,16 @@ namespace JalbeNex.Pages
 
                 ToolbarItem MapItem = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuMap
+                    Text = AppResources.BottomMenuMap
                 };
                 MapItem.Clicked += async (sender, e) =>
                 {
                     // menu MAP
                     if (!CrossConnectivity.Current.IsConnected)
                     {
-                        await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle,
-                                            Resources.AppResources.NoConnectivityAlertMessage,
-                                            Resources.AppResources.NoConnectivityAlertOK
+                        await DisplayAlert(AppResources.NoConnectivityAlertTitle,
+                                            AppResources.NoConnectivityAlertMessage,
+                                            AppResources.NoConnectivityAlertOK
                         );
                     }
                     else
@@ -129,13 +130,13 @@ namespace JalbeNex.Pages
 
                 ToolbarItem CameraItem = new ToolbarItem
                 {
-                    Text = Resources.AppResources.MenuCameraButtonText
+                    Text = AppResources.MenuCameraButtonText
                 };
                 CameraItem.Clicked += MenuCameraButton_Clicked;
 
                 ToolbarItem MenuItem = new ToolbarItem
                 {
-                    Text = Resources.AppResources.BottomMenuMenu
+                    Text = AppResources.BottomMenuMenu
                 };
                 MenuItem.Clicked += async (sender, e) =>
                 {
@@ -239,7 +240,7 @@ namespace JalbeNex.Pages
             else
             {
                 // no points in list
-                BindingContext = Resources.AppResources.ListviewNoElementsMessageTour;
+                BindingContext = AppResources.ListviewNoElementsMessageTour;
                 // The footer shows the BindingContext itself, which here is the no-elements
                 // message.
                 Listoula.SetBinding(ListView.FooterProperty, ".");
@@ -307,7 +308,7 @@ namespace JalbeNex.Pages
                     // User ID
                     UserID,
                     // Language code
-                    Resources.AppResources.LanguageCode
+                    AppResources.LanguageCode
                 };
 
                 // Get the user itineraries from the service
@@ -318,7 +319,7 @@ namespace JalbeNex.Pages
                 // TourIDLaguageCodeDayIDPointID, with HasPassed reset to 0. The insert also runs
                 // when the list is empty.
                 TourList = new ObservableCollection<Tour>(
-                    DeserializeJson.DeserializeUserRoutes(jsontext, UserID, Resources.AppResources.LanguageCode)
+                    DeserializeJson.DeserializeUserRoutes(jsontext, UserID, AppResources.LanguageCode)
                 );
                 // create a SavedPoint for each point in the routes
                 // and update the database
@@ -345,7 +346,7 @@ namespace JalbeNex.Pages
                 {
                     // save the tours, replacing the exising ones with the same tour id
                     // (ignoring the images, these are saved/managed by the operating system)
-                    App.SQLiteDatabase.DeleteUserTours(UserID, Resources.AppResources.LanguageCode);
+                    App.SQLiteDatabase.DeleteUserTours(UserID, AppResources.LanguageCode);
                     // The user's tours for this language were just deleted, so routes dropped on
                     // the server disappear locally. This block runs only when the download
                     // returned rows, so an empty response leaves the stored tours in place.
@@ -413,7 +414,7 @@ namespace JalbeNex.Pages
                     else
                     {
                         // no points in list
-                        BindingContext = Resources.AppResources.ListviewNoElementsMessageTour;
+                        BindingContext = AppResources.ListviewNoElementsMessageTour;
                         Listoula.SetBinding(ListView.FooterProperty, ".");
                     }
                 }
@@ -421,9 +422,9 @@ namespace JalbeNex.Pages
             else
             {
                 // no connection, use the already in-memory variables
-                await DisplayAlert(Resources.AppResources.NoConnectivityAlertTitle,
-                                    Resources.AppResources.NoConnectivityAlertSyncMessage,
-                                    Resources.AppResources.NoConnectivityAlertOK
+                await DisplayAlert(AppResources.NoConnectivityAlertTitle,
+                                    AppResources.NoConnectivityAlertSyncMessage,
+                                    AppResources.NoConnectivityAlertOK
                 );
             }
         }
@@ -436,11 +437,11 @@ namespace JalbeNex.Pages
         {
             if (UserID != null)
             {
-                return new ObservableCollection<Tour>(App.SQLiteDatabase.GetUserTours(UserID, Resources.AppResources.LanguageCode));
+                return new ObservableCollection<Tour>(App.SQLiteDatabase.GetUserTours(UserID, AppResources.LanguageCode));
             }
             else
             {
-                var languageCode = Resources.AppResources.LanguageCode;
+                var languageCode = AppResources.LanguageCode;
                 return new ObservableCollection<Tour>(App.SQLiteDatabase.GetSuggestedTours(languageCode));
             }
         }
@@ -474,9 +475,9 @@ namespace JalbeNex.Pages
             }
             else
             {
-                await DisplayAlert(Resources.AppResources.MainPageAnonymousUserAlertTitle,
-                    Resources.AppResources.MainPageAnonymousUserAlertMessage,
-                    Resources.AppResources.MainPageAnonymousUserAlertOK
+                await DisplayAlert(AppResources.MainPageAnonymousUserAlertTitle,
+                    AppResources.MainPageAnonymousUserAlertMessage,
+                    AppResources.MainPageAnonymousUserAlertOK
                 );
             }
         }

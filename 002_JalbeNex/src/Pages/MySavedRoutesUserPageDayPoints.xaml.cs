@@ -150,7 +150,7 @@ namespace JalbeNex.Pages
                 }
                 else
                 {  
-                    await Navigation.PushAsync(new MySavedRoutesUserInfoPage(item));
+                    await Navigation.PushAsync(new MySavedRoutesInfoPage(item));
                 }
             };
         }

@@ -47,10 +47,10 @@ namespace JalbeNex.Pages
                     await Navigation.PushAsync(new MenuNavigationPage());
                 };
 
-                toolbaritemHome.Icon = ImageSource.FromFile("Assets/menu/home.png");
-                toolbaritemMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
-                toolbaritemMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemHome.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
                 
                 ToolbarItems.Add(toolbaritemHome);
                 ToolbarItems.Add(toolbaritemMap);
@@ -66,15 +66,15 @@ namespace JalbeNex.Pages
                 Device.OnPlatform(
                     iOS: () =>
                     {
-                        toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                        toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                     },
                     Android: () =>
                     {
-                        toolbaritemCamera.Icon = ImageSource.FromFile("camera.png");
+                        toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png");
                     },
                     WinPhone: () =>
                     {
-                        toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
+                        toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                     });
                 ToolbarItems.Add(toolbaritemCamera);
                 TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();

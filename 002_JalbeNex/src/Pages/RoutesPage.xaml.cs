@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Maps;
 
 using JalbeNex.Models;
-using JalbeNex.Services;
-using JalbeNex.PopupPages;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 

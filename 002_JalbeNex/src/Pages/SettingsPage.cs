@@ -6,8 +6,6 @@ using Xamarin.Forms.Xaml;
 using JalbeNex.Resources;
 using JalbeNex.Interfaces;
 using JalbeNex.Models;
-using JalbeNex.Utils;
-using JalbeNex.Views;
 
 using Connectivity.Plugin;
 

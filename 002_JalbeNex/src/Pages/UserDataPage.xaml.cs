@@ -35,9 +35,9 @@ namespace JalbeNex.Pages
                 toolbaritemCamera.Clicked += MenuCameraButton_Clicked;
 
                 Device.OnPlatform(
-                iOS: () => { toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png"); },
-                Android: () => { toolbaritemCamera.Icon = ImageSource.FromFile("camera.png"); },
-                WinPhone: () => { toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png"); });
+                iOS: () => { toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png"); },
+                Android: () => { toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("camera.png"); },
+                WinPhone: () => { toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png"); });
 
                 this.ToolbarItems.Add(toolbaritemCamera);
 
@@ -123,10 +123,10 @@ namespace JalbeNex.Pages
                     await Navigation.PushAsync(new MenuNavigationPage());
                 };
 
-                toolbaritemHome.Icon = ImageSource.FromFile("Assets/menu/home.png");
-                toolbaritemMap.Icon = ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemCamera.Icon = ImageSource.FromFile("Assets/menu/camera.png");
-                toolbaritemMenu.Icon = ImageSource.FromFile("Assets/menu/menu.png");
+                toolbaritemHome.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
+                toolbaritemMap.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
+                toolbaritemCamera.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemMenu.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
 
                 this.ToolbarItems.Add(toolbaritemHome);
                 this.ToolbarItems.Add(toolbaritemMap);
