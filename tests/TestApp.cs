@@ -40,7 +40,7 @@ namespace Tests
                 // the new HOME, so this does what a restart would.
                 Handset.OnMain(() => JalbeNex.App.SQLiteDatabase = new JalbeNex.Data.SQLiteDB());
             }
-            Restart();
+            Handset.Start();
             storeOpened = true;
         }
 
