@@ -123,12 +123,16 @@ namespace SQLite.Net
                 using (var command = Command("SELECT * FROM " + Quote(map.TableName), new object[0]))
                 using (var reader = command.ExecuteReader())
                 {
+                    // The property of each result column, looked up once per query.
+                    var columns = Enumerable.Range(0, reader.FieldCount)
+                        .Select(i => map.Columns.FirstOrDefault(c => string.Equals(c.Name, reader.GetName(i), StringComparison.OrdinalIgnoreCase)))
+                        .ToArray();
                     while (reader.Read())
                     {
                         var row = new T();
-                        for (int i = 0; i < reader.FieldCount; i++)
+                        for (int i = 0; i < columns.Length; i++)
                         {
-                            var column = map.Columns.FirstOrDefault(c => string.Equals(c.Name, reader.GetName(i), StringComparison.OrdinalIgnoreCase));
+                            var column = columns[i];
                             if (column != null && !reader.IsDBNull(i))
                             {
                                 column.SetValue(row, Convert.ChangeType(reader.GetValue(i), column.PropertyType, CultureInfo.InvariantCulture));
