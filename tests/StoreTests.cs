@@ -48,6 +48,8 @@ namespace Tests
         public void ArticlesAreKeptPerLanguageAndLinkedToTheirUser()
         {
             TestApp.Start();
+            // The bundled articles go first, so only these are stored.
+            Assert.True(Store(db => db.DeleteAllArticles()));
             var articles = new[] { Article("1", "el_GR", 11212, "Αθήνα"), Article("1", "en_US", 11212, "Athens"), Article("2", "el_GR", 11201, "Αθήνα"), Article("3", "el_GR", 11212, "Πάρος") };
             Assert.True(Store(db => db.InsertArticles(articles)));
             // A duplicate key rolls the whole batch back.
