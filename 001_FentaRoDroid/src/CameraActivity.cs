@@ -214,6 +214,16 @@ namespace FentaRo.Droid
             progressBarHolder = FindViewById<FrameLayout>(Resource.Id.progressBarHolder);
 
             JalbeNex.Models.ImageUpload Data = new JalbeNex.Models.ImageUpload();
+            // Each upload gets a new GUID as its ID.
+            Data.ImageID = Guid.NewGuid().ToString();
+            Data.ImageName = AppImage.name;
+            Data.ImagePath = AppImage.path;
+            Data.Title = TitleInput.Text.ToString();
+            Data.Description = DescriptionInput.Text;
+            Data.Uploaded = false;
+            // The "CurrentUserID" setting must exist and have a Description. If either is
+            // missing, this line throws before anything is sent.
+            Data.UserID = JalbeNex.App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description.ToString();
             // Without a chosen image, a dialog is shown and nothing is sent or stored.
             if (AppImage.path == null || AppImage.path == "")
             {
@@ -243,17 +253,6 @@ namespace FentaRo.Droid
             {
                 // The progress overlay stays visible until the post returns.
                 this.RunOnUiThread(() => { progressBarHolder.Visibility = ViewStates.Visible; });
-
-                // Each upload gets a new GUID as its ID.
-                Data.ImageID = Guid.NewGuid().ToString();
-                Data.ImageName = AppImage.name;
-                Data.ImagePath = AppImage.path;
-                Data.Title = TitleInput.Text.ToString();
-                Data.Description = DescriptionInput.Text;
-                Data.Uploaded = false;
-                // The "CurrentUserID" setting must exist and have a Description. If either is
-                // missing, this line throws before anything is sent.
-                Data.UserID = JalbeNex.App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description.ToString();
 
                 string imageText = string.Empty;
                 using (var stream = new System.IO.MemoryStream())
