@@ -35,9 +35,9 @@ namespace FentaRo.Droid
 
             SetContentView(Resource.Layout.MapActivityFilters);
 
-            // The "InitialParameters" extra must be present and hold at least three
-            // comma-separated booleans, such as "True,False,True". A missing extra or fewer fields
-            // makes OnCreate throw.
+            // The "InitialParameters" extra must be present and hold three comma-separated
+            // booleans and the distance index, such as "True,False,True,1". A missing extra or
+            // fewer fields makes OnCreate throw.
             var initialParameters = Intent.GetStringExtra("InitialParameters").Split(',');
 
             Categoriesspinner = FindViewById<Spinner>(Resource.Id.Kilometer);
@@ -70,6 +70,7 @@ namespace FentaRo.Droid
             Cancel.Text = JalbeNex.Resources.AppResources.FiltersCancelText;
 
             PopulateSpinner();
+            Categoriesspinner.SetSelection(Convert.ToInt32(initialParameters[3]));
         }
 
         void Cancel_Click(object sender, EventArgs e)
