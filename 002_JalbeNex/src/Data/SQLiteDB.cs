@@ -316,9 +316,8 @@ namespace JalbeNex.Data
         {
             lock (locker)
             {
-                // Matches on ArticleID alone, so with several language rows it returns whichever
-                // comes first. Errors here are not caught.
-                Articles article = database.Table<Articles>().Where(x => x.ArticleID == IDs).FirstOrDefault();
+                // The article's row in the app's current language. Errors here are not caught.
+                Articles article = database.Table<Articles>().Where(x => x.ArticleID == IDs).Where(x => x.LaguageCode == Resources.AppResources.LanguageCode).FirstOrDefault();
                 return article;
             }
         }
