@@ -275,7 +275,7 @@ namespace JalbeNex.Pages
             DatePickerFrom.Date = DateTime.Now;
             // Setting a picker's Date raises DateSelected when the value changes. The handlers
             // then refilter and replace the ItemsSource assigned just above.
-            DatePickerTo.Date = DateTime.Now;
+            DatePickerTo.Date = DateTime.Now.AddYears(1);
         }
 
         void SearchButton_Clicked(System.Object sender, System.EventArgs e)
@@ -383,7 +383,7 @@ namespace JalbeNex.Pages
 
                 List<Event> events = DeserializeJson.DeserializeCalendarEvents(jsonstring, _userId);
                 //count entries for current lang id
-                var CurrCount = events.Count(item => item.LanguageCode.Substring(0, 2) == CurrentLangCode.Substring(0, 2));
+                var CurrCount = events.Count(item => item.LanguageCode.Substring(0, 2) == (CurrentLangCode == "" ? AppResources.LanguageCode : CurrentLangCode).Substring(0, 2));
                 if (events.Count > 0)
                 {
                     // Unlike the per-user sync, stored events are not deleted first. Only events
