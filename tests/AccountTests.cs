@@ -17,12 +17,6 @@ namespace Tests
 {
     public class AccountTests
     {
-        static void Answer(string title)
-        {
-            Assert.Equal(title, Handset.Dialog?.Title);
-            Handset.Press(Handset.Dialog.Buttons[0]);
-        }
-
         static void OpenLogin()
         {
             Handset.Tap("BottomMenuMenuButton");
@@ -48,7 +42,7 @@ namespace Tests
 
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("BottomMenuMapButton");
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Assert.IsType<LoginPage>(Handset.Page);
             CrossConnectivity.Current.IsConnected = true;
 
@@ -71,14 +65,14 @@ namespace Tests
         {
             TestApp.Start();
             Handset.TapToolbarItem("camera.png");
-            Answer(AppResources.MainPageAnonymousUserAlertTitle);
+            TestApp.Answer(AppResources.MainPageAnonymousUserAlertTitle);
             Handset.Tap("BottomMenuMenuButton");
             Handset.Tap("MenuSettingsButton");
             Handset.TapToolbarItem("camera.png");
-            Answer(AppResources.MainPageAnonymousUserAlertTitle);
+            TestApp.Answer(AppResources.MainPageAnonymousUserAlertTitle);
             Handset.Tap("BottomMenuHomeButton");
             Handset.Tap("UserDataButton");
-            Answer(AppResources.MainPageAnonymousUserAlertTitle);
+            TestApp.Answer(AppResources.MainPageAnonymousUserAlertTitle);
             Assert.IsType<MainPage>(Handset.Page);
 
             Handset.OnMain(() =>
@@ -121,7 +115,7 @@ namespace Tests
             Assert.IsType<CreateAccountPage>(Handset.Page);
 
             Handset.Tap("CreateAccountButton");
-            Answer(AppResources.LoginPageEmptyEntryAlertTitle);
+            TestApp.Answer(AppResources.LoginPageEmptyEntryAlertTitle);
 
             Handset.Type("EmailEntry", "nikos.example.gr");
             Handset.Type("FirstNameEntry", "Nikos");
@@ -129,18 +123,18 @@ namespace Tests
             var gender = (Picker)Handset.Find("GenderPicker");
             Handset.OnMain(() => gender.SelectedIndex = 1);
             Handset.Tap("CreateAccountButton");
-            Answer(AppResources.LoginPageInvalidMailAlertTitle);
+            TestApp.Answer(AppResources.LoginPageInvalidMailAlertTitle);
 
             Handset.Type("EmailEntry", "eleni@example.gr");
             Handset.Tap("CreateAccountButton");
             Assert.Contains("eleni@example.gr", Handset.Dialog?.Message);
-            Answer(AppResources.ErrorTitle);
+            TestApp.Answer(AppResources.ErrorTitle);
             Assert.Equal("Eleni", (string)PortalUser("eleni@example.gr")["firstName"]);
 
             Handset.Type("EmailEntry", "nikos@example.gr");
             Handset.Tap("CreateAccountButton");
             Assert.Equal(AppResources.CreateAccountSuccess, Handset.Dialog?.Message);
-            Answer(AppResources.Success);
+            TestApp.Answer(AppResources.Success);
             Assert.IsType<LoginPage>(Handset.Page);
             var user = PortalUser("nikos@example.gr");
             Assert.Equal("Pappas", (string)user["lastName"]);

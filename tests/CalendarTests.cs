@@ -37,12 +37,6 @@ namespace Tests
             Handset.OnMain(() => element.Date = date);
         }
 
-        static void Answer(string title)
-        {
-            Assert.Equal(title, Handset.Dialog?.Title);
-            Handset.Press(Handset.Dialog.Buttons[0]);
-        }
-
         [Fact]
         public void TheCalendarListsStoredEventsOfTheLanguageBetweenTheDates()
         {
@@ -83,7 +77,7 @@ namespace Tests
 
             string counts = AppResources.ContentUpdatedAlertMessage + ": 4 " + AppResources.RecordsCount + ". " + AppResources.CurrentLangRecords + "2 " + AppResources.RecordsCount;
             Assert.Equal(counts, Handset.Dialog?.Message);
-            Answer(AppResources.ContentUpdated);
+            TestApp.Answer(AppResources.ContentUpdated);
             Assert.True(long.Parse(TestApp.Setting("GlobalCETimestamp")) > long.Parse(before));
             Assert.Equal(4, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetEvents("en_US").Count() + JalbeNex.App.SQLiteDatabase.GetEvents("el_GR").Count()));
             foreach (var image in new[] { "event-20301.jpg", "event-20302.jpg" })
@@ -102,15 +96,15 @@ namespace Tests
             });
             Handset.Tap("SyncButn");
             Assert.Equal(counts, Handset.Dialog?.Message);
-            Answer(AppResources.ContentUpdated);
+            TestApp.Answer(AppResources.ContentUpdated);
             Assert.Equal(new[] { Demetrios, Waters }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetEvents("en_US").Select(e => e.Title).ToArray()));
 
             Handset.Tap("SyncButn");
-            Answer(AppResources.NoNewContent);
+            TestApp.Answer(AppResources.NoNewContent);
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SyncButn");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
         }
 
         [Fact]
@@ -145,7 +139,7 @@ namespace Tests
             Handset.Back();
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap(AppResources.DestinationsInfoPageShowMap);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Assert.IsType<MyCalendarInfoPage>(Handset.Page);
         }
 
@@ -153,12 +147,7 @@ namespace Tests
         public void AUsersSyncReplacesTheUsersStoredEvents()
         {
             TestApp.Start();
-            Handset.Tap("BottomMenuMenuButton");
-            Handset.Tap("MenuLoginButton");
-            Handset.Type("UsernameEntry", "eleni@example.gr");
-            Handset.Type("PasswordEntry", "agia-sofia");
-            Handset.Tap("LoginButton");
-            Answer(AppResources.Success);
+            TestApp.SignIn();
             var stale = new Event { EventIDLanguageCode = "20399-en_US", EventID = "20399", UserID = "30201", LanguageCode = "en_US", DateStart = DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), Title = "Removed on the portal" };
             Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.InsertEvents(new[] { stale }.ToList()));
 
@@ -174,7 +163,7 @@ namespace Tests
 
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SyncButn");
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
         }
     }
 }

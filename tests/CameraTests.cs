@@ -30,12 +30,7 @@ namespace Tests
             // The picture a camera screen worked on is kept in static fields: a new process
             // starts without one.
             Handset.OnMain(() => AppImage.path = null);
-            Handset.Tap("BottomMenuMenuButton");
-            Handset.Tap("MenuLoginButton");
-            Handset.Type("UsernameEntry", "eleni@example.gr");
-            Handset.Type("PasswordEntry", "agia-sofia");
-            Handset.Tap("LoginButton");
-            Handset.Press(Handset.Dialog.Buttons[0]);
+            TestApp.SignIn();
             Handset.TapToolbarItem("camera.png");
             Assert.IsType<CameraActivity>(Handset.TopActivity);
         }

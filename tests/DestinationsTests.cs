@@ -42,12 +42,6 @@ namespace Tests
             Handset.TapItem("ListaProorismoi", row);
         }
 
-        static void Answer(string title)
-        {
-            Assert.Equal(title, Handset.Dialog?.Title);
-            Handset.Press(Handset.Dialog.Buttons[0]);
-        }
-
         [Fact]
         public void TheDestinationsTileGroupsTheStoredDestinationsByRegion()
         {
@@ -107,9 +101,9 @@ namespace Tests
 
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap(AppResources.DestinationsInfoPageShowSite);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Handset.Tap(AppResources.DestinationsInfoPageShowMap);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Assert.IsType<MySavedDestinationsInfoPage>(Handset.Page);
 
             CrossConnectivity.Current.IsConnected = true;
@@ -134,12 +128,7 @@ namespace Tests
         public void SyncMarksTheUsersAttractionsFromThePortal()
         {
             TestApp.Start();
-            Handset.Tap("BottomMenuMenuButton");
-            Handset.Tap("MenuLoginButton");
-            Handset.Type("UsernameEntry", "eleni@example.gr");
-            Handset.Type("PasswordEntry", "agia-sofia");
-            Handset.Tap("LoginButton");
-            Answer(AppResources.Success);
+            TestApp.SignIn();
             Handset.Tap("UserDataButton");
             Handset.Tap("SavedDestinationsButton");
 
@@ -158,7 +147,7 @@ namespace Tests
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SyncButn");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
 
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("SyncButn");

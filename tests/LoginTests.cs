@@ -29,24 +29,18 @@ namespace Tests
             Handset.Tap("LoginButton");
         }
 
-        static void Answer(string title)
-        {
-            Assert.Equal(title, Handset.Dialog?.Title);
-            Handset.Press(Handset.Dialog.Buttons[0]);
-        }
-
         [Fact]
         public void SigningInStoresTheUserAndOpensTheUserData()
         {
             TestApp.Start();
             Handset.Tap("UserDataButton");
-            Answer(AppResources.MainPageAnonymousUserAlertTitle);
+            TestApp.Answer(AppResources.MainPageAnonymousUserAlertTitle);
 
             OpenLogin();
             SignIn(Email, Password);
 
             Assert.Equal(AppResources.LoginSuccess, Handset.Dialog?.Message);
-            Answer(AppResources.Success);
+            TestApp.Answer(AppResources.Success);
             Assert.IsType<MainPage>(Handset.Page);
             Assert.Equal("Eleni Georgiou", TestApp.Setting("UserName"));
             Assert.Equal(Email, TestApp.Setting("UserEmail"));
@@ -70,16 +64,16 @@ namespace Tests
             OpenLogin();
 
             Handset.Tap("LoginButton");
-            Answer(AppResources.LoginPageEmptyEntryAlertTitle);
+            TestApp.Answer(AppResources.LoginPageEmptyEntryAlertTitle);
 
             SignIn("eleni.example.gr", Password);
-            Answer(AppResources.LoginPageInvalidMailAlertTitle);
+            TestApp.Answer(AppResources.LoginPageInvalidMailAlertTitle);
 
             SignIn("nobody@example.gr", Password);
-            Answer(AppResources.WrongLoginData);
+            TestApp.Answer(AppResources.WrongLoginData);
 
             SignIn(Email, "agia-irini");
-            Answer(AppResources.WrongLoginData);
+            TestApp.Answer(AppResources.WrongLoginData);
             Assert.IsType<LoginPage>(Handset.Page);
             Assert.Equal("", TestApp.Setting("UserName"));
             Assert.Equal("", TestApp.Setting("Credentials"));
@@ -87,7 +81,7 @@ namespace Tests
             Handset.Back();
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("MenuLoginButton");
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Assert.IsType<MenuNavigationPage>(Handset.Page);
         }
     }

@@ -20,24 +20,13 @@ namespace Tests
                 .Select(c => c is TextCell t ? t.Text + "|" + t.Detail : ((Label)((Grid)((ViewCell)c).View).Children[0]).Text).ToArray());
         }
 
-        static void Answer(string title)
-        {
-            Assert.Equal(title, Handset.Dialog?.Title);
-            Handset.Press(Handset.Dialog.Buttons[0]);
-        }
-
         /// <summary>
         /// Eleni signs in and opens her routes from her data page.
         /// </summary>
         static void OpenMyRoutes()
         {
             TestApp.Start();
-            Handset.Tap("BottomMenuMenuButton");
-            Handset.Tap("MenuLoginButton");
-            Handset.Type("UsernameEntry", "eleni@example.gr");
-            Handset.Type("PasswordEntry", "agia-sofia");
-            Handset.Tap("LoginButton");
-            Answer(AppResources.Success);
+            TestApp.SignIn();
             Handset.Tap("UserDataButton");
             Handset.Tap("SavedRoutesButton");
             Assert.IsType<MySavedRoutesPage>(Handset.Page);
@@ -62,7 +51,7 @@ namespace Tests
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("ShowSiteButton");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("ShowSiteButton");
             var site = Assert.IsType<DestinationsPage>(Handset.Page);
@@ -85,7 +74,7 @@ namespace Tests
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SyncButn");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             Assert.Empty(Rows("Listoula"));
 
             CrossConnectivity.Current.IsConnected = true;
@@ -154,15 +143,15 @@ namespace Tests
             Assert.IsType<MySavedRoutesUserPageDayPointsInfo>(Handset.Page);
             Handset.Tap("AddComment");
             Handset.Tap("SendButton");
-            Answer(AppResources.NoCommentAlertTitle);
+            TestApp.Answer(AppResources.NoCommentAlertTitle);
             Handset.Type("EditorEntry", "Go early, before the shops open");
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SendButton");
-            Answer(AppResources.NoConnectivityAlertTitle);
+            TestApp.Answer(AppResources.NoConnectivityAlertTitle);
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("SendButton");
             Assert.Equal(AppResources.CommentsSendAlertSuccess, Handset.Dialog?.Message);
-            Answer(AppResources.CommentsTitle);
+            TestApp.Answer(AppResources.CommentsTitle);
             Assert.IsType<MySavedRoutesUserPageDayPointsInfo>(Handset.Page);
             var portal = new HttpClient();
             portal.DefaultRequestHeaders.Add("Authorization", "Basic " + Constants.AuthToken);

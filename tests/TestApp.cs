@@ -53,6 +53,29 @@ namespace Tests
             Handset.Start();
         }
 
+        /// <summary>
+        /// Eleni, the portal's user in the test data, signs in through the menu's login page; the
+        /// app answers with its success alert and goes home.
+        /// </summary>
+        public static void SignIn()
+        {
+            Handset.Tap("BottomMenuMenuButton");
+            Handset.Tap("MenuLoginButton");
+            Handset.Type("UsernameEntry", "eleni@example.gr");
+            Handset.Type("PasswordEntry", "agia-sofia");
+            Handset.Tap("LoginButton");
+            Answer(JalbeNex.Resources.AppResources.Success);
+        }
+
+        /// <summary>
+        /// The dialog in front has this title; its first button is pressed.
+        /// </summary>
+        public static void Answer(string title)
+        {
+            Assert.Equal(title, Handset.Dialog?.Title);
+            Handset.Press(Handset.Dialog.Buttons[0]);
+        }
+
         public static string Setting(string key)
         {
             return Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetApplicationSetting(key).Description);
