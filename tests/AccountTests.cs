@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using Connectivity.Plugin;
@@ -29,9 +27,7 @@ namespace Tests
         /// </summary>
         static JsonNode PortalUser(string email)
         {
-            var client = new HttpClient();
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constants.AuthToken);
-            return JsonNode.Parse(client.GetStringAsync(TestApp.PortalUri + "/api/jsonws/" + ServiceUris.UserUri(new[] { Constants.CompanyID, email })).Result);
+            return JsonNode.Parse(TestApp.PortalService(ServiceUris.UserUri(new[] { Constants.CompanyID, email })));
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using Connectivity.Plugin;
 using Handheld;
@@ -82,8 +81,7 @@ namespace Tests
             Assert.Equal(4, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetEvents("en_US").Count() + JalbeNex.App.SQLiteDatabase.GetEvents("el_GR").Count()));
             foreach (var image in new[] { "event-20301.jpg", "event-20302.jpg" })
             {
-                byte[] portal = new HttpClient().GetByteArrayAsync(TestApp.PortalUri + "/documents/10181/0/" + image).Result;
-                Assert.Equal(portal, File.ReadAllBytes(Path.Combine(TestApp.Documents, image)));
+                Assert.Equal(TestApp.PortalDocument(image), File.ReadAllBytes(Path.Combine(TestApp.Documents, image)));
             }
 
             // Sent again (as after a change on the portal), the events replace their rows.

@@ -118,8 +118,7 @@ namespace Tests
             Assert.Equal(AppResources.UploadFinishedSuccessfully, Handset.Dialog?.Message);
             Answer(AppResources.UploadResultTitle, AppResources.EmptyImageOK);
             Assert.IsType<MainPage>(Handset.Page);
-            var portal = new System.Net.Http.HttpClient();
-            Assert.Equal(photo, portal.GetByteArrayAsync(TestApp.PortalUri + "/documents/10181/0/" + AppImage.name).Result);
+            Assert.Equal(photo, TestApp.PortalDocument(AppImage.name));
 
             // The portal's folder already holds a file of that name: it refuses the upload.
             string taken = Path.Combine(TestApp.Home, "portrait-30201.png");
@@ -130,7 +129,7 @@ namespace Tests
             Assert.Equal(AppResources.UploadFinishedWithError, Handset.Dialog?.Message);
             Answer(AppResources.UploadResultTitle, AppResources.EmptyImageOK);
             Assert.IsType<MainPage>(Handset.Page);
-            Assert.NotEqual(File.ReadAllBytes(taken), portal.GetByteArrayAsync(TestApp.PortalUri + "/documents/10181/0/portrait-30201.png").Result);
+            Assert.NotEqual(File.ReadAllBytes(taken), TestApp.PortalDocument("portrait-30201.png"));
         }
 
         [Fact]

@@ -49,8 +49,7 @@ namespace Tests
             Assert.Equal(Convert.ToBase64String(Encoding.UTF8.GetBytes(Email + ":" + Password)), TestApp.Setting("Credentials"));
             Assert.Equal("/documents/10181/0/portrait-30201.png", TestApp.Setting("PortraitImage"));
             Assert.Equal("portrait-30201.jpg", TestApp.Setting("PortraitID"));
-            byte[] portrait = new System.Net.Http.HttpClient().GetByteArrayAsync(TestApp.PortalUri + "/documents/10181/0/portrait-30201.png").Result;
-            Assert.Equal(portrait, File.ReadAllBytes(Path.Combine(TestApp.Documents, "portrait-30201.jpg")));
+            Assert.Equal(TestApp.PortalDocument("portrait-30201.png"), File.ReadAllBytes(Path.Combine(TestApp.Documents, "portrait-30201.jpg")));
 
             Handset.Tap("UserDataButton");
             Assert.Null(Handset.Dialog);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using Connectivity.Plugin;
 using Handheld;
 using JalbeNex.Helpers;
@@ -86,10 +85,9 @@ namespace Tests
             Assert.Equal(new[] { "Αθήνα και Μετέωρα" }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserTours("30201", "el_GR").Select(t => t.Title).ToList()));
             Assert.All(rows, id => Assert.Equal(UserSavedPoints.Unknown, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserSavedPoint(id).HasPassed)));
 
-            var portal = new HttpClient();
             foreach (var image in new[] { "itinerary-10301", "kapnikarea", "psyrri", "daphni", "meteoron" })
             {
-                Assert.Equal(portal.GetByteArrayAsync(TestApp.PortalUri + "/documents/10181/0/" + image + ".png").Result, File.ReadAllBytes(Path.Combine(TestApp.Documents, image + ".jpg")));
+                Assert.Equal(TestApp.PortalDocument(image + ".png"), File.ReadAllBytes(Path.Combine(TestApp.Documents, image + ".jpg")));
             }
         }
 
@@ -153,9 +151,7 @@ namespace Tests
             Assert.Equal(AppResources.CommentsSendAlertSuccess, Handset.Dialog?.Message);
             TestApp.Answer(AppResources.CommentsTitle);
             Assert.IsType<MySavedRoutesUserPageDayPointsInfo>(Handset.Page);
-            var portal = new HttpClient();
-            portal.DefaultRequestHeaders.Add("Authorization", "Basic " + Constants.AuthToken);
-            string itineraries = portal.GetStringAsync(TestApp.PortalUri + "/api/jsonws/" + ServiceUris.UserItinerariesServiceUri(new[] { "30201", "en_US" })).Result;
+            string itineraries = TestApp.PortalService(ServiceUris.UserItinerariesServiceUri(new[] { "30201", "en_US" }));
             var notes = System.Text.Json.Nodes.JsonNode.Parse(itineraries).AsArray().Where(r => r["note"] != null).Select(r => r["day"] + "/" + r["pointId"] + ": " + r["note"]);
             Assert.Equal(new[] { "1/10101: Go early, before the shops open" }, notes);
 

@@ -76,6 +76,24 @@ namespace Tests
             Handset.Press(Handset.Dialog.Buttons[0]);
         }
 
+        /// <summary>
+        /// A document of the portal's folder 10181/0, as anyone may download it.
+        /// </summary>
+        public static byte[] PortalDocument(string name)
+        {
+            return new System.Net.Http.HttpClient().GetByteArrayAsync(PortalUri + "/documents/10181/0/" + name).Result;
+        }
+
+        /// <summary>
+        /// A JSON web service's answer for a ServiceUris path, as the app's service account gets it.
+        /// </summary>
+        public static string PortalService(string path)
+        {
+            var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Add("Authorization", "Basic " + JalbeNex.Helpers.Constants.AuthToken);
+            return client.GetStringAsync(PortalUri + "/api/jsonws/" + path).Result;
+        }
+
         public static string Setting(string key)
         {
             return Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetApplicationSetting(key).Description);
