@@ -78,10 +78,10 @@ namespace Tests
 
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("SyncButn");
-            Assert.Equal(new[] { "Athens and Meteora|Athens" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Athens and Meteora|Athens", "Island day|Paros" }, Rows("Listoula"));
             var rows = Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserToursByTourID("30201", "en_US", "10301").Select(t => t.TourIDLaguageCodeDayIDPointID).ToList());
             Assert.Equal(new[] { "10301-en_US-1-10101", "10301-en_US-1-501", "10301-en_US-1-10102", "10301-en_US-2-10104", "10301-en_US-2-502" }, rows);
-            Assert.Equal(new[] { "Athens and Meteora" }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserTours("30201", "en_US").Select(t => t.Title).ToList()));
+            Assert.Equal(new[] { "Athens and Meteora", "Island day" }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserTours("30201", "en_US").Select(t => t.Title).ToList()));
             Assert.Equal(new[] { "Αθήνα και Μετέωρα" }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserTours("30201", "el_GR").Select(t => t.Title).ToList()));
             Assert.All(rows, id => Assert.Equal(UserSavedPoints.Unknown, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserSavedPoint(id).HasPassed)));
 
@@ -101,20 +101,39 @@ namespace Tests
             Assert.Equal("Athens and Meteora", Handset.Text("TitleLabel"));
             Assert.Equal(new[] { AppResources.SavedRoutesDay + " 1", AppResources.SavedRoutesDay + " 2" }, Rows("Listoula"));
 
-            Handset.OnMain(() => ((IButtonController)((Grid)((ViewCell)((ITemplatedItemsView<Cell>)Handset.Find("Listoula")).TemplatedItems[1]).View).Children[1]).SendClicked());
-            Assert.IsType<MySavedRoutesMapInstructionsPage>(Handset.Page);
-            Assert.Equal(AppResources.SavedRoutesDay + " 2", Handset.Text("FrameLabel"));
-            var instructions = Handset.OnMain(() => ((StackLayout)((StackLayout)Handset.Find("MoreInfoStack")).Children[0]).Children[0]);
-            string text = Assert.IsType<LongLabel>(instructions).FormattedText.ToString();
+            string text = Directions(1);
             Assert.Contains("1.Drive north to Kalambaka", text);
             Assert.Contains("2.Climb the steps to the monastery", text);
             Assert.EndsWith(": 3 " + AppResources.SavedRoutesEstimatedTimeHours + " 0 " + AppResources.SavedRoutesEstimatedTimeMinutes, text);
             Assert.Equal(1000, ((Android.Widget.TextView)Handset.NativeView(text)).MaxLines);
+            Handset.Back();
+            Assert.Contains("1.Start at Monastiraki station", Directions(0));
 
             Handset.Back();
             Handset.TapItem("Listoula", 0);
             Assert.Equal(AppResources.SavedRoutesDay + " 1", Handset.Text("TitleLabel"));
             Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Lunch in Psyrri|Athens", "Daphni Monastery|Suburbs of Athens" }, Rows("Listoula"));
+
+            // The other route has a Day 1 too, and its directions are its own.
+            Handset.Back();
+            Handset.Back();
+            Handset.TapItem("Listoula", 1);
+            Assert.Equal("Island day", Handset.Text("TitleLabel"));
+            text = Directions(0);
+            Assert.Contains("1.Walk from the port to Parikia" + System.Environment.NewLine + "2.Climb to the church", text);
+            Assert.EndsWith(": 0 " + AppResources.SavedRoutesEstimatedTimeHours + " 45 " + AppResources.SavedRoutesEstimatedTimeMinutes, text);
+        }
+
+        /// <summary>
+        /// Taps the Instructions button of the day at that row and reads the directions page's text.
+        /// </summary>
+        static string Directions(int row)
+        {
+            Handset.OnMain(() => ((IButtonController)((Grid)((ViewCell)((ITemplatedItemsView<Cell>)Handset.Find("Listoula")).TemplatedItems[row]).View).Children[1]).SendClicked());
+            Assert.IsType<MySavedRoutesMapInstructionsPage>(Handset.Page);
+            Assert.Equal(AppResources.SavedRoutesDay + " " + (row + 1), Handset.Text("FrameLabel"));
+            var instructions = Handset.OnMain(() => ((StackLayout)((StackLayout)Handset.Find("MoreInfoStack")).Children[0]).Children[0]);
+            return Assert.IsType<LongLabel>(instructions).FormattedText.ToString();
         }
 
         [Fact]

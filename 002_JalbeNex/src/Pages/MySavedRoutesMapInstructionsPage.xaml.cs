@@ -145,7 +145,7 @@ namespace JalbeNex.Pages
             {
                 Action LoadImage=null;
                 
-                var SelectedTour = App.SQLiteDatabase.GetUserToursDay(UserID, AppResources.LanguageCode, DayID);
+                var SelectedTour = App.SQLiteDatabase.GetUserToursDayX(UserID, AppResources.LanguageCode, DayID, SelectedTourN.TourID).FirstOrDefault();
                 #region التعليمات اليومية
 
                 // PointInstructions holds comma-separated fields. Every field except the last is
