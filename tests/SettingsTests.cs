@@ -76,15 +76,20 @@ namespace Tests
             Assert.NotNull(Handset.Find("Μενού"));
 
             Handset.Tap("BottomMenuHomeButton");
-            ChooseLanguage("GermanLanguageButton");
+            ChooseLanguage("FrenchLanguageButton");
+            Assert.Equal("fr", TestApp.Setting("LanguageCode"));
+            Assert.Equal(new[] { "Athènes", "Banlieue d' Athènes", "Thessalonique", "Météores et Kalambaka", "Paros" }, Destinations());
+
+            ChooseLanguage("RussianLanguageButton");
             Assert.IsType<MainPage>(Handset.Page);
-            Assert.Equal("de", TestApp.Setting("LanguageCode"));
-            Assert.Equal("Religiöses Griechenland", Handset.Text("MainPageTitleLabel"));
-            Assert.Empty(Destinations());
+            Assert.Equal("ru", TestApp.Setting("LanguageCode"));
+            Handset.Tap("RoutesGrid");
+            Assert.Equal(new[] { "Афины за один день" }, Handset.OnMain(() => ((ITemplatedItemsView<Cell>)Handset.Find("Listoula")).TemplatedItems.Select(c => ((TextCell)c).Text).ToArray()));
+            Handset.Tap("BottomMenuHomeButton");
 
             TestApp.Restart();
-            Assert.Equal("de", TestApp.Setting("LanguageCode"));
-            Assert.Equal("Religiöses Griechenland", Handset.Text("MainPageTitleLabel"));
+            Assert.Equal("ru", TestApp.Setting("LanguageCode"));
+            Assert.Equal("Религиозная Греция", Handset.Text("MainPageTitleLabel"));
         }
     }
 }
