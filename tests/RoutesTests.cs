@@ -13,12 +13,6 @@ namespace Tests
 {
     public class RoutesTests
     {
-        static string[] Rows(string list)
-        {
-            return Handset.OnMain(() => ((ITemplatedItemsView<Cell>)Handset.Find(list)).TemplatedItems
-                .Select(c => c is TextCell t ? t.Text + "|" + t.Detail : ((Label)((Grid)((ViewCell)c).View).Children[0]).Text).ToArray());
-        }
-
         /// <summary>
         /// Eleni signs in and opens her routes from her data page.
         /// </summary>
@@ -36,7 +30,7 @@ namespace Tests
         {
             TestApp.Start();
             Handset.Tap("RoutesGrid");
-            Assert.Equal(new[] { "Athens in a day|Athens" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Athens in a day|Athens" }, TestApp.Rows("Listoula"));
             Assert.Equal("tour-10201.jpg", Handset.OnMain(() => ((FileImageSource)((ImageCell)((ITemplatedItemsView<Cell>)Handset.Find("Listoula")).TemplatedItems[0]).ImageSource).File));
             Assert.False(((VisualElement)Handset.Find("SyncButn")).IsVisible);
 
@@ -45,7 +39,7 @@ namespace Tests
             Assert.Equal("Athens in a day", Handset.Text("TitleLabel"));
             Assert.Equal("tour-10201.jpg", ((FileImageSource)((Image)Handset.Find("MainImage")).Source).File);
             Assert.StartsWith("From Kapnikarea", Handset.Text("MainDescription"));
-            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Fethiye Mosque|Athens", "Daphni Monastery|Suburbs of Athens" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Fethiye Mosque|Athens", "Daphni Monastery|Suburbs of Athens" }, TestApp.Rows("Listoula"));
 
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("ShowSiteButton");
@@ -62,7 +56,7 @@ namespace Tests
         public void SyncStoresTheUsersRoutesOfTheLanguageAndTheirImages()
         {
             OpenMyRoutes();
-            Assert.Empty(Rows("Listoula"));
+            Assert.Empty(TestApp.Rows("Listoula"));
             Assert.Equal(AppResources.ListviewNoElementsMessageTour, Handset.OnMain(() => ((ListView)Handset.Find("Listoula")).Footer));
             Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.InsertTours(new[]
             {
@@ -74,11 +68,11 @@ namespace Tests
             Handset.Tap("SyncButn");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
             TestApp.Answer(AppResources.NoConnectivityAlertTitle);
-            Assert.Empty(Rows("Listoula"));
+            Assert.Empty(TestApp.Rows("Listoula"));
 
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("SyncButn");
-            Assert.Equal(new[] { "Athens and Meteora|Athens", "Island day|Paros" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Athens and Meteora|Athens", "Island day|Paros" }, TestApp.Rows("Listoula"));
             var rows = Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserToursByTourID("30201", "en_US", "10301").Select(t => t.TourIDLaguageCodeDayIDPointID).ToList());
             Assert.Equal(new[] { "10301-en_US-1-10101", "10301-en_US-1-501", "10301-en_US-1-10102", "10301-en_US-2-10104", "10301-en_US-2-502" }, rows);
             Assert.Equal(new[] { "Athens and Meteora", "Island day" }, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetUserTours("30201", "en_US").Select(t => t.Title).ToList()));
@@ -99,7 +93,7 @@ namespace Tests
             Handset.TapItem("Listoula", 0);
             Assert.IsType<MySavedRoutesUserPage>(Handset.Page);
             Assert.Equal("Athens and Meteora", Handset.Text("TitleLabel"));
-            Assert.Equal(new[] { AppResources.SavedRoutesDay + " 1", AppResources.SavedRoutesDay + " 2" }, Rows("Listoula"));
+            Assert.Equal(new[] { AppResources.SavedRoutesDay + " 1", AppResources.SavedRoutesDay + " 2" }, TestApp.Rows("Listoula"));
 
             string text = Directions(1);
             Assert.Contains("1.Drive north to Kalambaka", text);
@@ -112,7 +106,7 @@ namespace Tests
             Handset.Back();
             Handset.TapItem("Listoula", 0);
             Assert.Equal(AppResources.SavedRoutesDay + " 1", Handset.Text("TitleLabel"));
-            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Lunch in Psyrri|Athens", "Daphni Monastery|Suburbs of Athens" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Lunch in Psyrri|Athens", "Daphni Monastery|Suburbs of Athens" }, TestApp.Rows("Listoula"));
 
             // The other route has a Day 1 too, and its directions are its own.
             Handset.Back();
@@ -178,7 +172,7 @@ namespace Tests
             Handset.TapItem("Listoula", 1);
             Assert.IsType<MySavedRoutesInfoPage>(Handset.Page);
             Assert.Equal("Athens and Meteora", Handset.Text("TitleLabel"));
-            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Daphni Monastery|Suburbs of Athens", "Monastery of Great Meteoron|Kalambaka & Meteora" }, Rows("Listoula"));
+            Assert.Equal(new[] { "Panagia Kapnikarea|Athens", "Daphni Monastery|Suburbs of Athens", "Monastery of Great Meteoron|Kalambaka & Meteora" }, TestApp.Rows("Listoula"));
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Tests
             Assert.IsType<MainPage>(Handset.Page);
             Assert.Equal("ru", TestApp.Setting("LanguageCode"));
             Handset.Tap("RoutesGrid");
-            Assert.Equal(new[] { "Афины за один день" }, Handset.OnMain(() => ((ITemplatedItemsView<Cell>)Handset.Find("Listoula")).TemplatedItems.Select(c => ((TextCell)c).Text).ToArray()));
+            Assert.Equal(new[] { "Афины за один день|Афины" }, TestApp.Rows("Listoula"));
             Handset.Tap("BottomMenuHomeButton");
 
             TestApp.Restart();

@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Connectivity.Plugin;
 using Handheld;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -92,6 +94,16 @@ namespace Tests
             var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Add("Authorization", "Basic " + JalbeNex.Helpers.Constants.AuthToken);
             return client.GetStringAsync(PortalUri + "/api/jsonws/" + path).Result;
+        }
+
+        /// <summary>
+        /// The rows a list view of the shown page holds: "text|detail" for a text cell, else the
+        /// first label of the cell's grid.
+        /// </summary>
+        public static string[] Rows(string list)
+        {
+            return Handset.OnMain(() => ((ITemplatedItemsView<Cell>)Handset.Find(list)).TemplatedItems
+                .Select(c => c is TextCell t ? t.Text + "|" + t.Detail : ((Label)((Grid)((ViewCell)c).View).Children[0]).Text).ToArray());
         }
 
         public static string Setting(string key)
