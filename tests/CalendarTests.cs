@@ -76,7 +76,10 @@ namespace Tests
 
             string counts = AppResources.ContentUpdatedAlertMessage + ": 4 " + AppResources.RecordsCount + ". " + AppResources.CurrentLangRecords + "2 " + AppResources.RecordsCount;
             Assert.Equal(counts, Handset.Dialog?.Message);
+            // The sync is busy until its alert is answered.
+            Assert.True(TestApp.Busy());
             TestApp.Answer(AppResources.ContentUpdated);
+            Assert.False(TestApp.Busy());
             Assert.True(long.Parse(TestApp.Setting("GlobalCETimestamp")) > long.Parse(before));
             Assert.Equal(4, Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetEvents("en_US").Count() + JalbeNex.App.SQLiteDatabase.GetEvents("el_GR").Count()));
             foreach (var image in new[] { "event-20301.jpg", "event-20302.jpg" })
@@ -118,6 +121,9 @@ namespace Tests
             Assert.Equal(Waters, Handset.Text("EventTitleLabel"));
             Assert.NotNull(Handset.Find("The cross is thrown into the harbour."));
             Assert.NotNull(Handset.Find(AppResources.DestinationsInfoPageOrganizer + "Metropolis of Piraeus"));
+            // The website, site and map buttons each have a separator of their own.
+            var info = Handset.OnMain(() => ((StackLayout)((StackLayout)Handset.Find("MoreInfoStack")).Children.Last()).Children.ToList());
+            Assert.Equal(3, info.OfType<Button>().Count(b => info.ElementAtOrDefault(info.IndexOf(b) + 1) is StackLayout));
             var image = (StreamImageSource)((Image)Handset.Find("Eikona")).Source;
             var shown = new MemoryStream();
             image.Stream(CancellationToken.None).Result.CopyTo(shown);

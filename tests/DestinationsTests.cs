@@ -46,20 +46,21 @@ namespace Tests
         public void TheDestinationsTileGroupsTheStoredDestinationsByRegion()
         {
             TestApp.Start();
+            Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.InsertArticles(new[] { new Articles { ArticleIDLanguageCode = "10199-en_US", ArticleID = "10199", LaguageCode = "en_US", Destination = "Aegina", Title = "Saint Nektarios" } }));
             Handset.Tap("DestinationGrid");
 
             Assert.IsType<MySavedDestinationsCategoriesPage>(Handset.Page);
             var groups = Rows().Cast<ArticleCategories>().Select(g => g.Description + ": " + string.Join(", ", g)).ToList();
             Assert.Equal(new[]
             {
-                AppResources.PortalDestination1 + ": Athens, Suburbs of Athens",
+                AppResources.PortalDestination1 + ": Aegina, Athens, Suburbs of Athens",
                 AppResources.PortalDestination3 + ": Thessaloniki",
                 AppResources.PortalDestination4 + ": Kalambaka & Meteora",
                 AppResources.PortalDestination8 + ": Paros",
             }, groups);
 
-            // Row 0 is the first region's header; row 2 its second destination.
-            Handset.TapItem("ListaProorismoi", 2);
+            // Row 0 is the first region's header; row 3 its third destination.
+            Handset.TapItem("ListaProorismoi", 3);
             Assert.IsType<MySavedDestinationsPage>(Handset.Page);
             Assert.Equal("Suburbs of Athens", Handset.Text("FrameLabel"));
             Assert.Equal(new[] { "Daphni Monastery" }, Titles());
@@ -147,7 +148,10 @@ namespace Tests
             CrossConnectivity.Current.IsConnected = false;
             Handset.Tap("SyncButn");
             Assert.Equal(AppResources.NoConnectivityAlertSyncMessage, Handset.Dialog?.Message);
+            // The sync is busy until its alert is answered.
+            Assert.True(TestApp.Busy());
             TestApp.Answer(AppResources.NoConnectivityAlertTitle);
+            Assert.False(TestApp.Busy());
 
             CrossConnectivity.Current.IsConnected = true;
             Handset.Tap("SyncButn");

@@ -44,7 +44,7 @@ namespace Tests
             Assert.IsType<MainPage>(Handset.Page);
             Assert.Equal("Eleni Georgiou", TestApp.Setting("UserName"));
             Assert.Equal(Email, TestApp.Setting("UserEmail"));
-            Assert.Equal(Password, TestApp.Setting("Password"));
+            Assert.Equal("", TestApp.Setting("Password"));
             Assert.Equal("30201", TestApp.Setting("CurrentUserID"));
             Assert.Equal(Convert.ToBase64String(Encoding.UTF8.GetBytes(Email + ":" + Password)), TestApp.Setting("Credentials"));
             Assert.Equal("/documents/10181/0/portrait-30201.png", TestApp.Setting("PortraitImage"));

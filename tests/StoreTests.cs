@@ -60,7 +60,7 @@ namespace Tests
             Assert.Equal(new[] { "1", "2" }, Store(db => db.GetArticlesByCategory("Αθήνα", "el_GR").Select(a => a.ArticleID).OrderBy(a => a).ToList()));
             Assert.Equal(new[] { "Αθήνα", "Πάρος" }, Store(db => db.GetArticleCategories("el_GR").Select(a => a.Destination).OrderBy(d => d).ToList()));
 
-            Store(db => db.UpdateUserIDFromArticles(new[] { "1", "3" }, "7", "el_GR"));
+            Assert.Equal(new[] { "1-el_GR", "3-el_GR" }, Store(db => db.UpdateUserIDFromArticles(new[] { "1", "3" }, "7", "el_GR").Select(a => a.ArticleIDLanguageCode).ToList()));
             Assert.Equal(new[] { "1-el_GR", "3-el_GR" }, Store(db => db.GetArticlesByUserID("7").Select(a => a.ArticleIDLanguageCode).OrderBy(a => a).ToList()));
             Assert.Equal(2, Store(db => db.ClearUserIDFromArticles("7").Count()));
             Assert.Empty(Store(db => db.GetArticlesByUserID("7")));

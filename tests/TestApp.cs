@@ -106,6 +106,29 @@ namespace Tests
                 .Select(c => c is TextCell t ? t.Text + "|" + t.Detail : ((Label)((Grid)((ViewCell)c).View).Children[0]).Text).ToArray());
         }
 
+        /// <summary>
+        /// Whether the shown page's busy overlay (the grid around its activity indicator) shows.
+        /// </summary>
+        public static bool Busy()
+        {
+            return Handset.OnMain(() => Overlay(Handset.Page));
+        }
+
+        static bool Overlay(Element element)
+        {
+            return element is ActivityIndicator indicator ? ((VisualElement)indicator.Parent).IsVisible : ((IElementController)element).LogicalChildren.Any(Overlay);
+        }
+
+        /// <summary>
+        /// The portal goes out of reach; the next Start starts it again on the same address.
+        /// </summary>
+        public static void StopPortal()
+        {
+            portal.Kill(true);
+            portal.WaitForExit();
+            portal = null;
+        }
+
         public static string Setting(string key)
         {
             return Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.GetApplicationSetting(key).Description);
@@ -122,12 +145,13 @@ namespace Tests
             string root = output.Parent.Parent.Parent.Parent.FullName;
             string dll = Path.Combine(root, "stubs", "Portal", "bin", output.Parent.Name, output.Name, "Portal.dll");
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var arg in new[] { dll, "--port", "0", "--data", Path.Combine(root, "tests", "portal-data.json") })
+            string port = PortalUri != null ? new Uri(PortalUri).Port.ToString() : "0";
+            foreach (var arg in new[] { dll, "--port", port, "--data", Path.Combine(root, "tests", "portal-data.json") })
             {
                 start.ArgumentList.Add(arg);
             }
             portal = Process.Start(start);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => portal.Kill(true);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => portal?.Kill(true);
             // "Portal listening on http://127.0.0.1:<port>"
             string line = portal.StandardOutput.ReadLine();
             PortalUri = line.Substring(line.IndexOf("http", StringComparison.Ordinal));

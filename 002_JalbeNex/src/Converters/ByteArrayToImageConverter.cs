@@ -25,10 +25,9 @@ namespace JalbeNex.Converters
 			else
 			{
 				var imageAsBytes = new byte[] {};
-				// This task is not awaited, so the returned source below is built from an empty
-				// stream.
-				Task.Run(async () => imageAsBytes = await DependencyService.Get<IApplicationImages>().GetLocalImage_WindowsPhone(ImageName));
-				return ImageSource.FromStream(() => new MemoryStream());
+				// The image's stream waits for the bytes this task reads.
+				var loading = Task.Run(async () => imageAsBytes = await DependencyService.Get<IApplicationImages>().GetLocalImage_WindowsPhone(ImageName));
+				return ImageSource.FromStream(async cancellationToken => (Stream)new MemoryStream(await loading));
 			}
 		}
 

@@ -304,10 +304,11 @@ namespace JalbeNex.Data
                         {
                             article.UserID = UserID;
                             database.Update(article);
+                            updatedArticles.Add(article);
                         }
                     }
                 }
-                // Returns the list created before the lock, which no step in this method fills.
+                // The articles the user was set on, in the order of the given IDs.
                 return updatedArticles;
             }
         }
@@ -338,9 +339,8 @@ namespace JalbeNex.Data
             lock (locker)
             {
                 // The distinct Destination values for the language act as categories. One
-                // representative article is returned per Destination. This query is not turned
-                // into a list inside the lock.
-                return database.Table<Articles>().Where(x => x.LaguageCode == LanguageCode).GroupBy(x => x.Destination).Select(g => g.First());
+                // representative article is returned per Destination, read inside the lock.
+                return database.Table<Articles>().Where(x => x.LaguageCode == LanguageCode).GroupBy(x => x.Destination).Select(g => g.First()).ToList();
             }
         }
 

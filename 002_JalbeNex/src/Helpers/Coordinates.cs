@@ -21,10 +21,7 @@ namespace JalbeNex.Helpers
         public const double HpeirosCenterLongitude = 21.5571781;
 
         public const double IonioCenterLatitude = 38.3074044;
-        /// <summary>
-        /// This longitude lies west of the mainland centres, so a pin here sits out over the sea.
-        /// </summary>
-        public const double IonioCenterLongitude = 18.1641816;
+        public const double IonioCenterLongitude = 20.1641816;
 
         public const double CentralGreeceCenterLatitude = 38.6694284;
         public const double CentralGreeceCenterLongitude = 22.1301528;

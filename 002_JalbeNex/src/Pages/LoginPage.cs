@@ -229,7 +229,7 @@ namespace JalbeNex.Pages
                     {
                         requestResult = await DependencyService.Get<Interfaces.IRestWebService>().GetJsonString(strCredentials, ServiceUris.UserUri(url));                       
                         var requestResultObject = JObject.Parse(requestResult);
-                        if ((string)requestResultObject.SelectToken("exception") == null || (string)requestResultObject != "")
+                        if ((string)requestResultObject.SelectToken("exception") == null || (string)requestResultObject.SelectToken("exception") == "")
                         {
                             userPortraitUrl = await DependencyService.Get<Interfaces.IRestWebService>().GetJsonString(strCredentials, ServiceUris.UserPortraitUri((string)requestResultObject.SelectToken("userId")));
                             
@@ -253,7 +253,7 @@ namespace JalbeNex.Pages
                             appSettings = new List<Models.ApplicationSettings>();
                             appSettings.Add(new Models.ApplicationSettings { ID = "Credentials", Description = strCredentials.ToString() });
                             appSettings.Add(new Models.ApplicationSettings { ID = "UserName", Description = (string)requestResultObject.SelectToken("firstName") + " " + (string)requestResultObject.SelectToken("lastName") });
-                            appSettings.Add(new Models.ApplicationSettings { ID = "Password", Description = this.PasswordEntry.Text });
+                            appSettings.Add(new Models.ApplicationSettings { ID = "Password", Description = "" });
                             appSettings.Add(new Models.ApplicationSettings { ID = "UserEmail", Description = this.UsernameEntry.Text });
                             appSettings.Add(new Models.ApplicationSettings { ID = "CurrentUserID", Description = (string)requestResultObject.SelectToken("userId") });
                             appSettings.Add(new Models.ApplicationSettings { ID = "PortraitID", Description = Helpers.AppImages.GetImageNameFromUrl(Helpers.ServiceUris.PortalURL + userPortraitUrl) + ".jpg" });

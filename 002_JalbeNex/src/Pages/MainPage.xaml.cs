@@ -2,6 +2,7 @@ using Connectivity.Plugin;
 using JalbeNex.Interfaces;
 using JalbeNex.Resources;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace JalbeNex.Pages
@@ -220,9 +221,10 @@ namespace JalbeNex.Pages
             // Map page with activity indicator
             if(Device.OS == TargetPlatform.iOS)
             {
-              // OpenMapPage is called synchronously and the overlay is hidden right after it
-              // returns, so the indicator is only visible while that call blocks the handler.
+              // Yielding lets the overlay be drawn before OpenMapPage runs; it is hidden once that
+              // call returns.
               stack.IsVisible = true;
+              await Task.Yield();
               // Open Page
               DependencyService.Get<IPlatformMaps>().OpenMapPage();
               // Turn off
@@ -231,6 +233,7 @@ namespace JalbeNex.Pages
             else if(Device.OS == TargetPlatform.Android)
             {
               stack.IsVisible = true;
+              await Task.Yield();
               // Open Page
               DependencyService.Get<IPlatformMaps>().OpenMapPage();
               // Turn off

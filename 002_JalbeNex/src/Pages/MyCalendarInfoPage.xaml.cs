@@ -272,11 +272,16 @@ namespace JalbeNex.Pages
             CalendarDescriptionStack.Children.Add(CalendarDescriptionLabel);
             CalendarDescriptionStack.Children.Add(CalendarContentLabel);
 
-            // One separator instance is shared by the website, site and map button blocks below.
-            var CalendarSeperatorLine = new StackLayout();
-            CalendarSeperatorLine.HeightRequest = 1;
-            CalendarSeperatorLine.HorizontalOptions = LayoutOptions.FillAndExpand;
-            CalendarSeperatorLine.BackgroundColor = Color.FromHex("d3d3d3");
+            // Each of the website, site and map button blocks below gets a separator of its own,
+            // since a view can stand in a layout only once.
+            StackLayout CalendarSeperatorLine()
+            {
+                var SeperatorLine = new StackLayout();
+                SeperatorLine.HeightRequest = 1;
+                SeperatorLine.HorizontalOptions = LayoutOptions.FillAndExpand;
+                SeperatorLine.BackgroundColor = Color.FromHex("d3d3d3");
+                return SeperatorLine;
+            }
 
             // The dates and description are added before the more-info block, which is only added
             // at the end of this method.
@@ -389,7 +394,7 @@ namespace JalbeNex.Pages
                 };
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventOrganizerWebsite);
-                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine);
+                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine());
             }
 
             if (CalendarEvent.URL != null && CalendarEvent.URL.ToString() != "")
@@ -415,7 +420,7 @@ namespace JalbeNex.Pages
                 };
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventURL);
-                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine);
+                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine());
             }
 
             // The map button needs both coordinates, and they are passed to PlaceMap unchanged.
@@ -440,7 +445,7 @@ namespace JalbeNex.Pages
                 };
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventMap);
-                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine);
+                MoreInfoDestinationLabel.Children.Add(CalendarSeperatorLine());
             }
 
             MoreInfoStack.Children.Add(MoreInfoDestinationLabel);

@@ -202,8 +202,9 @@ namespace JalbeNex.Pages
             }
             catch (Exception)
             {
-                // If loading fails, the page is shown with no items, no footer and EventsList
-                // unassigned.
+                // If loading fails, the page is shown with no items, no footer and an empty
+                // EventsList.
+                EventsList = new ObservableCollection<Event>();
                 return;
             }
             if (EventsList.Count != 0)
@@ -248,7 +249,7 @@ namespace JalbeNex.Pages
                 // stored timestamp.
                 if (DeserializeJson.DeserializeCheckNewContent(jsonstring))
                 {
-                    DownloadAllArticles();
+                    await DownloadAllArticles();
                 }
                 else
                 {
@@ -285,26 +286,25 @@ namespace JalbeNex.Pages
         async void SyncButton_Clicked(object sender, EventArgs e)
         {
             stack.IsVisible = true;
-            // Both download methods are async void and are not awaited, so the overlay is hidden
-            // as soon as they reach their first await, not when the sync ends. Task.Yield lets the
-            // overlay be drawn before that work starts.
+            // The overlay stays until the awaited download ends. Task.Yield lets the overlay be
+            // drawn before that work starts.
             await Task.Yield();
             // A page opened without a user ID syncs every event. One opened for a user syncs only
             // that user's events.
             if (_userId == null)
             {
-                DownloadAllArticles();
+                await DownloadAllArticles();
             }
             else
             {
                 // The per-user sync takes the ID from the CurrentUserID setting, not from the ID
                 // the page was opened with.
-                DownloadUserArticles(App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description);
+                await DownloadUserArticles(App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description);
             }
             stack.IsVisible = false;
         }
 
-        private async void DownloadUserArticles(string UserID)
+        private async Task DownloadUserArticles(string UserID)
         {
             if (CrossConnectivity.Current.IsConnected && UserID != null)
             {
@@ -368,7 +368,7 @@ namespace JalbeNex.Pages
 
         }
 
-        private async void DownloadAllArticles()
+        private async Task DownloadAllArticles()
         {
             if (CrossConnectivity.Current.IsConnected)
             {

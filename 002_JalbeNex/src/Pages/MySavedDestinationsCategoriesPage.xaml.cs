@@ -352,7 +352,7 @@ namespace JalbeNex.Pages
 			#region Αποκτάω την ομάδα του προορισμού
 
 			string Destinations1Gr = "Αθήνα,Νησιά Σαρωνικού,Αίγινα,Υπόλοιπη Αττική,Προάστια Αθήνας";
-			string Destinations1En = "Athens,Saronic Islands, Aegina,Rest of Attica,Suburbs of Athens";
+			string Destinations1En = "Athens,Saronic Islands,Aegina,Rest of Attica,Suburbs of Athens";
 			string Destinations1Fr = "Athènes,Golfe Saronique,Egine,Reste de l' Attique,Banlieue d' Athènes";
 			string Destinations1Ru = "Афины,Сароническиеострова,Эгина,Дели,пригороды Афины";
 			string Destinations1De = "Athen,Ägina,Athens Vororte,Rest von Attika";

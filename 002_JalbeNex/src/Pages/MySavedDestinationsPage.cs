@@ -235,11 +235,11 @@ namespace JalbeNex.Pages
             // Yielding first lets the dark overlay appear before the download starts.
             await Task.Yield();
 
-            DownloadUserArticles(UserID);
+            await DownloadUserArticles(UserID);
 
             stack.IsVisible = false;
         }
-        async void DownloadUserArticles(string UserID)
+        async Task DownloadUserArticles(string UserID)
         {
             // Downloading requires both a connection and a user ID. Either one missing shows the
             // no-connectivity sync alert.
