@@ -80,6 +80,13 @@ namespace Tests
             Handset.Up();
             Answer(AppResources.WindowCloseAlertTitle, AppResources.WindowCloseAlertYes);
             Assert.IsType<MainPage>(Handset.Page);
+
+            // Without a camera app the screen has no buttons; back still asks first.
+            Handset.HasCamera = false;
+            Handset.TapToolbarItem("camera.png");
+            Handset.Back();
+            Answer(AppResources.WindowCloseAlertTitle, AppResources.WindowCloseAlertYes);
+            Assert.IsType<MainPage>(Handset.Page);
         }
 
         [Fact]
@@ -108,7 +115,8 @@ namespace Tests
         {
             OpenCamera();
             Upload("Agia Sofia", "The dome at dawn");
-            Answer(AppResources.EmptyImageMessage, AppResources.EmptyImageOK);
+            Assert.Equal(AppResources.EmptyImageMessage, Handset.Dialog?.Message);
+            Answer(AppResources.EmptyImageTitle, AppResources.EmptyImageOK);
             Assert.IsType<CameraActivity>(Handset.TopActivity);
 
             byte[] photo = File.ReadAllBytes(TestFile("photo.jpg"));
@@ -120,16 +128,27 @@ namespace Tests
             Assert.IsType<MainPage>(Handset.Page);
             Assert.Equal(photo, TestApp.PortalDocument(AppImage.name));
 
+            // Reopened, the screen has no picture until one is chosen.
+            Handset.TapToolbarItem("camera.png");
+            Upload("Agia Sofia", "Again");
+            Answer(AppResources.EmptyImageTitle, AppResources.EmptyImageOK);
+
             // The portal's folder already holds a file of that name: it refuses the upload.
             string taken = Path.Combine(TestApp.Home, "portrait-30201.png");
             File.Copy(TestFile("photo.png"), taken);
-            Handset.TapToolbarItem("camera.png");
             Pick(taken);
             Upload("Eleni", "");
             Assert.Equal(AppResources.UploadFinishedWithError, Handset.Dialog?.Message);
             Answer(AppResources.UploadResultTitle, AppResources.EmptyImageOK);
             Assert.IsType<MainPage>(Handset.Page);
             Assert.NotEqual(File.ReadAllBytes(taken), TestApp.PortalDocument("portrait-30201.png"));
+
+            // Out of the portal's reach, the upload fails too.
+            TestApp.StopPortal();
+            Handset.TapToolbarItem("camera.png");
+            Pick(TestFile("photo.png"));
+            Upload("Panagia", "");
+            Assert.Equal(AppResources.UploadFinishedWithError, Handset.Dialog?.Message);
         }
 
         [Fact]

@@ -131,6 +131,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFusedMapOpensCentredOnAthensWithTheStoredArticles()
+        {
+            Start();
+            Handset.OnMain(() => Handset.TopActivity.StartActivity(new Android.Content.Intent(Handset.TopActivity, typeof(FusedMapActivity))));
+            Handset.RunUntilIdle();
+
+            Assert.IsType<FusedMapActivity>(Handset.TopActivity);
+            Assert.Equal(37.9837, Handset.Map.CameraPosition.Target.Latitude);
+            Assert.Equal(6, Pins().Length);
+        }
+
+        [Fact]
         public void APinsInfoWindowOpensItsArticleAndBackReturnsToTheMap()
         {
             Start();

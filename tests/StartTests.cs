@@ -21,6 +21,12 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(TestApp.Documents, "norreza.db3")));
             Assert.Equal("", TestApp.Setting("LanguageCode"));
 
+            // With no language chosen, a device in Russian shows the app in Russian.
+            Handset.Reset();
+            Handset.Language = "ru";
+            Handset.Start();
+            Assert.Equal("Религиозная Греция", Handset.Text("MainPageTitleLabel"));
+
             // A stored language is read at the next start, which reuses the copied store.
             Handset.OnMain(() => JalbeNex.App.SQLiteDatabase.UpdateApplicationSetting(new ApplicationSettings { ID = "LanguageCode", Description = "el" }));
             TestApp.Restart();

@@ -104,6 +104,9 @@ namespace FentaRo.Droid
 
 			// aapt resource value: 0x7f060013
 			public const int spinner = 2131099667;
+
+			// aapt resource value: 0x7f060014
+			public const int RadiusSlider = 2131099668;
 		}
 	}
 }

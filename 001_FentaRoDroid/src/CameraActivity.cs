@@ -58,7 +58,7 @@ namespace FentaRo.Droid
         /// </summary>
         public override void OnBackPressed()
         {
-            Drawable drawable = _imageView.Drawable;
+            Drawable drawable = _imageView?.Drawable;
 
             new AlertDialog.Builder(this)
             .SetPositiveButton(JalbeNex.Resources.AppResources.WindowCloseAlertYes, (sender2, args) => { base.OnBackPressed(); })
@@ -115,7 +115,7 @@ namespace FentaRo.Droid
                     AppImage.path = AppImage._file.AbsolutePath;
 
                     int height = Resources.DisplayMetrics.HeightPixels;
-                    int width = _imageView.Height;
+                    int width = Resources.DisplayMetrics.WidthPixels;
                     // The helper receives the file path with a target width and height, and the
                     // resized bitmap is kept in AppImage so OnCreate can show it again.
                     Bitmap bitmap = FentaRo.Droid.Helpers.BitmapHelpers.LoadAndResizeBitmap(AppImage._file.Path, width, height);
@@ -137,7 +137,7 @@ namespace FentaRo.Droid
             try
             {
                 string[] proj = { MediaStore.Images.Media.InterfaceConsts.Data };
-                using (Android.Database.ICursor cursor = ManagedQuery(uri, proj, null, null, null))
+                using (Android.Database.ICursor cursor = ContentResolver.Query(uri, proj, null, null, null))
                 {
                     if (cursor != null)
                     {
@@ -166,6 +166,13 @@ namespace FentaRo.Droid
             ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#2d7ccf")));
 
             SetContentView(Resource.Layout.Camera);
+
+            // A fresh open starts without a picture; a recreated screen keeps the one it had.
+            if (bundle == null)
+            {
+                AppImage.path = null;
+                AppImage.bitmap = null;
+            }
 
             // Views, texts and click handlers are set up only when some app can handle the capture
             // intent. Otherwise the buttons have no handlers.
@@ -229,8 +236,8 @@ namespace FentaRo.Droid
             {
                 new AlertDialog.Builder(this)
                 .SetNeutralButton(JalbeNex.Resources.AppResources.EmptyImageOK, (sender2, args) => { })
-                .SetMessage(JalbeNex.Resources.AppResources.EmptyImageTitle)
-                .SetTitle(JalbeNex.Resources.AppResources.EmptyImageMessage)
+                .SetMessage(JalbeNex.Resources.AppResources.EmptyImageMessage)
+                .SetTitle(JalbeNex.Resources.AppResources.EmptyImageTitle)
                 .Show();
             }
             else if (!CrossConnectivity.Current.IsConnected)
@@ -262,6 +269,7 @@ namespace FentaRo.Droid
                     // The bytes are sent as comma-joined decimals, so bytes 255, 216 become
                     // "255,216". That text is about 2–4 times the JPEG size.
                     imageBitmap.Compress(Bitmap.CompressFormat.Jpeg, 70, stream);
+                    imageBitmap.Recycle();
                     var bytes = stream.ToArray();
                     imageText = string.Join(",", bytes);
                 }
@@ -292,12 +300,19 @@ namespace FentaRo.Droid
         private async Task UploadDataWork()
         {
             JalbeNex.Models.ImageUpload Data = new JalbeNex.Models.ImageUpload();
+            Data.ImageID = Guid.NewGuid().ToString();
+            Data.ImageName = AppImage.name;
+            Data.ImagePath = AppImage.path;
+            Data.Title = TitleInput.Text.ToString();
+            Data.Description = DescriptionInput.Text;
+            Data.Uploaded = false;
+            Data.UserID = JalbeNex.App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description.ToString();
             if (AppImage.path == null || AppImage.path == "")
             {
                 new AlertDialog.Builder(this)
                 .SetNeutralButton(JalbeNex.Resources.AppResources.EmptyImageOK, (sender2, args) => { })
-                .SetMessage(JalbeNex.Resources.AppResources.EmptyImageTitle)
-                .SetTitle(JalbeNex.Resources.AppResources.EmptyImageMessage)
+                .SetMessage(JalbeNex.Resources.AppResources.EmptyImageMessage)
+                .SetTitle(JalbeNex.Resources.AppResources.EmptyImageTitle)
                 .Show();
             }
             else if (!CrossConnectivity.Current.IsConnected)
@@ -316,19 +331,12 @@ namespace FentaRo.Droid
             }
             else
             {
-                Data.ImageID = Guid.NewGuid().ToString();
-                Data.ImageName = AppImage.name;
-                Data.ImagePath = AppImage.path;
-                Data.Title = TitleInput.Text.ToString();
-                Data.Description = DescriptionInput.Text;
-                Data.Uploaded = false;
-                Data.UserID = JalbeNex.App.SQLiteDatabase.GetApplicationSetting("CurrentUserID").Description.ToString();
-
                 string imageText = string.Empty;
                 using (var stream = new System.IO.MemoryStream())
                 {
                     var imageBitmap = BitmapFactory.DecodeFile(AppImage.path);
                     imageBitmap.Compress(Bitmap.CompressFormat.Jpeg, 70, stream);
+                    imageBitmap.Recycle();
                     imageText = string.Join(",", stream.ToArray());
                 }
 

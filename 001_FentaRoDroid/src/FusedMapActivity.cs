@@ -39,9 +39,6 @@ namespace FentaRo.Droid
 		{
 			base.OnCreate(bundle);
 
-			// OnCreate on the base class runs twice here.
-			base.OnCreate (bundle);
-
 			//Custom Action Bar
 			ActionBar.Title = AppResources.ActionBarTitle;
 			this.ActionBar.SetHomeButtonEnabled (true);
@@ -52,17 +49,15 @@ namespace FentaRo.Droid
 
 			//Initialize the map component
 			InitMapFragment();
-			// TimeSpan(100) is 100 ticks, about 10 microseconds; because SetupMapIfNeeded returns
-			// true, the timer keeps repeating.
-			Xamarin.Forms.Device.StartTimer (new TimeSpan(100), SetupMapIfNeeded);
+			// Every 100 ms until SetupMapIfNeeded has the map and returns false.
+			Xamarin.Forms.Device.StartTimer (TimeSpan.FromMilliseconds(100), SetupMapIfNeeded);
 
 			PopulateSpinner();
 
 			ShowGreeceBtn = FindViewById<Button> (FentaRo.Droid.Resource.Id.ShowGreece);
 			ShowGreeceBtn.Click += ShowGreeceBtn_Click;
 
-			// RadiusSlider is never assigned in this class, so this line relies on it having been
-			// set before it runs.
+			RadiusSlider = FindViewById<SeekBar> (FentaRo.Droid.Resource.Id.RadiusSlider);
 			RadiusSlider.ProgressChanged += RadiusSlider_ProgressChanged;
 
 			InitializeLocationManager ();
@@ -137,6 +132,8 @@ namespace FentaRo.Droid
 
 		void ShowGreeceBtn_Click(object sender, EventArgs e)
 		{
+			// Forgetting the map makes SetupMapIfNeeded centre it again.
+			_map = null;
 			SetupMapIfNeeded ();
 		}
 
@@ -213,8 +210,7 @@ namespace FentaRo.Droid
 		// Initialize the Map Component
 		bool SetupMapIfNeeded ()
 		{
-			// Runs only until the map is first obtained; later calls do nothing and still return
-			// true, so the repeating timer is never stopped.
+			// Sets the map up once it is obtained; true, which keeps the timer polling, until then.
 			if (_map == null)
 			{
 				_map = _mapFragment.Map;
@@ -235,7 +231,7 @@ namespace FentaRo.Droid
 				} 
 			}
 
-			return true;
+			return _map == null;
 		}	
 
 		//Set the radius of the map camera showing

@@ -56,8 +56,8 @@ namespace FentaRo.Droid
 		}
 
 		/// <summary>
-		/// Unlike GetCurrentCultureInfo, this checks the setting for null rather than empty, and
-		/// the fallback is "en".
+		/// A stored LanguageCode wins, as in GetCurrentCultureInfo; otherwise the device language,
+		/// with "en" as the fallback.
 		/// </summary>
 		public void SetLocale()
 		{
@@ -67,7 +67,7 @@ namespace FentaRo.Droid
 			Locale androidLocale = Java.Util.Locale.Default;
 			var netLanguage = androidLocale.ToString().Replace("_", "-"); // turns pt_BR into pt-BR
 
-			if (languageCode != null)
+			if (!string.IsNullOrEmpty(languageCode))
 			{
 				netLanguage = languageCode;
 			}

@@ -71,8 +71,8 @@ namespace FentaRo.Droid
             SetContentView(Resource.Layout.MapLayout);
             InitMapFragment();
             // Polled because the map fragment was just committed and its map may not exist yet;
-            // SetupMapIfNeeded returns true, so the timer keeps firing after setup.
-            Xamarin.Forms.Device.StartTimer(new TimeSpan(100), SetupMapIfNeeded);
+            // SetupMapIfNeeded returns false once the map is set up, which stops the timer.
+            Xamarin.Forms.Device.StartTimer(TimeSpan.FromMilliseconds(100), SetupMapIfNeeded);
             ShowGreeceBtn = FindViewById<ImageButton>(Resource.Id.ShowGreeceBtn);
             ShowGreeceBtn.Click += ShowGreeceBtn_Click;
 
@@ -162,8 +162,11 @@ namespace FentaRo.Droid
         protected override void OnResume()
         {
             base.OnResume();
-            // Re-registers every resume; an empty provider string here is not guarded.
-            _locationManager.RequestLocationUpdates(_locationProvider, 0, 0, this);
+            // Re-registers every resume, when a provider was found.
+            if (_locationProvider != string.Empty)
+            {
+                _locationManager.RequestLocationUpdates(_locationProvider, 0, 0, this);
+            }
         }
 
         protected override void OnPause()
@@ -391,7 +394,7 @@ namespace FentaRo.Droid
                 }
 
             }
-            return true;
+            return _map == null;
         }
 
         private void _map_MyLocationButtonClick(object sender, GoogleMap.MyLocationButtonClickEventArgs e)

@@ -175,6 +175,11 @@ namespace FentaRo.Droid
                 var gUserInfo = JsonConvert.DeserializeObject<GoogleUserInfo>(strResult);
                 SaveToDatabaseGoogle(gUserInfo.given_name, gUserInfo.family_name, gUserInfo.email, gUserInfo.id, gUserInfo.gender);
             }
+            else
+            {
+                Android.Widget.Toast.MakeText(this, JalbeNex.Resources.AppResources.SocialMediaLoginError, Android.Widget.ToastLength.Long).Show();
+                this.Finish();
+            }
         }
 
         /// <summary>
@@ -255,6 +260,8 @@ namespace FentaRo.Droid
             }
             catch (Exception)
             {
+                Android.Widget.Toast.MakeText(this, JalbeNex.Resources.AppResources.SocialMediaLoginError, Android.Widget.ToastLength.Long).Show();
+                this.Finish();
             }
         }
 
@@ -311,7 +318,8 @@ namespace FentaRo.Droid
             }
             catch (Exception)
             {
-
+                Android.Widget.Toast.MakeText(this, JalbeNex.Resources.AppResources.SocialMediaLoginError, Android.Widget.ToastLength.Long).Show();
+                this.Finish();
             }
         }
 

@@ -134,11 +134,6 @@ namespace Android.App
             }
         }
 
-        public ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
-        {
-            return Phone.Query(uri, projection);
-        }
-
         internal void PerformCreate()
         {
             OnCreate(null);

@@ -22,6 +22,8 @@ namespace Android.Content
 
         public PackageManager PackageManager => Phone.PackageManager;
 
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+
         public void StartActivity(Intent intent)
         {
             Phone.StartActivity(this as Android.App.Activity, intent, -1);
@@ -35,6 +37,17 @@ namespace Android.Content
         public void SendBroadcast(Intent intent)
         {
             Phone.SendBroadcast(intent);
+        }
+    }
+
+    /// <summary>
+    /// Answers queries for content URIs from the device's gallery.
+    /// </summary>
+    public class ContentResolver
+    {
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+        {
+            return Phone.Query(uri, projection);
         }
     }
 
@@ -180,6 +193,8 @@ namespace Android.Content.Res
     /// </summary>
     public class DisplayMetrics
     {
+        public int WidthPixels => 1080;
+
         public int HeightPixels => 1920;
 
         public float Density => 3f;

@@ -76,6 +76,13 @@ namespace Android.Graphics
             return true;
         }
 
+        /// <summary>
+        /// Frees the pixels; the stand-in holds none beyond the bytes.
+        /// </summary>
+        public void Recycle()
+        {
+        }
+
         public sealed class CompressFormat
         {
             public static readonly CompressFormat Jpeg = new CompressFormat();

@@ -87,8 +87,15 @@ namespace Android.Locations
             return IsProviderEnabled(provider) ? new Location(provider, latitude, longitude) : null;
         }
 
+        /// <summary>
+        /// As on Android, a provider the device does not have is refused.
+        /// </summary>
         public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
         {
+            if (provider != GpsProvider && provider != NetworkProvider)
+            {
+                throw new System.ArgumentException("invalid provider: " + provider);
+            }
             listeners.RemoveAll(l => l.Value == listener && l.Key == provider);
             listeners.Add(new KeyValuePair<string, ILocationListener>(provider, listener));
         }

@@ -53,7 +53,7 @@ namespace FentaRo.Droid.DependencyServices
 				// address.
 				var client = new RestClient (ServiceUris.PortalURL);
 				var request = new RestRequest (ImageUri, Method.GET);
-				request.AddHeader ("Accept", "image / jpeg");
+				request.AddHeader ("Accept", "image/jpeg");
 
 				var bytes = client.DownloadData (request);
 

@@ -24,8 +24,7 @@ namespace FentaRo.Droid.DependencyServices
 		private static string Uri = ServiceUris.MainJsonApiUri;
 
 		/// <summary>
-		/// On any exception the exception message is returned in place of the JSON body, so callers
-		/// cannot tell the two apart by type.
+		/// On any exception an empty string is returned, as for a request that got no answer.
 		/// </summary>
 		public async Task<string> GetJsonString(string AuthToken, string ServiceUri)
 		{
@@ -44,13 +43,13 @@ namespace FentaRo.Droid.DependencyServices
 
 				);
 
-				// If Content is null, the ToString call throws and the catch returns that
-				// exception's message.
+				// If Content is null, the ToString call throws and the catch returns an empty
+				// string.
 				return content.ToString();
 			}	
 			catch(System.Exception ex)
 			{
-				return ex.Message;
+				return "";
 			}
 		}
 
@@ -88,9 +87,9 @@ namespace FentaRo.Droid.DependencyServices
 					var response = (RestResponse)client.Execute (request);
 					var content = response.Content;
 
-					// A body of "0" is treated as failure, and any other body, including an empty
-					// one, as success.
-					return content != "0";
+					// A request that failed on the network or with an HTTP error, or a body of "0",
+					// is a failure; any other answer is success.
+					return response.IsSuccessful && content != "0";
 				}
 				catch(Exception ex)
 				{
