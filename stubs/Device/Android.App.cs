@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Android.Content;
-using Android.Database;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
