@@ -155,13 +155,13 @@ namespace FentaRo.Droid
 		void ShowMarkers(string Category)
 		{
 			// If the map is not yet available, nothing is drawn.
-			var mapFragment = _mapFragment.Map;
+			var map = _mapFragment.Map;
 
 			float markercolour = 0;
 
-			if (mapFragment != null) {
+			if (map != null) {
 
-				mapFragment.Clear ();
+				map.Clear ();
 
 				List<Articles> articles = new List<Articles>();
 
@@ -198,7 +198,7 @@ namespace FentaRo.Droid
 					markerOptions.SetTitle (article.Title);
 					markerOptions.InvokeIcon (BitmapDescriptorFactory.DefaultMarker(markercolour));
 
-					mapFragment.AddMarker (markerOptions);
+					map.AddMarker (markerOptions);
 				}
 				
 			}

@@ -249,7 +249,7 @@ namespace FentaRo.Droid
         /// Redraws all markers for the enabled types; km is a ReturnKMFromIndex index, and 0 shows
         /// every pin regardless of distance.
         /// </summary>
-        private void ShowMarkers(bool one, bool two, bool three, int km)
+        private void ShowMarkers(bool churches, bool monasteries, bool rests, int km)
         {
             GoogleMap map = _mapFragment.Map;
 
@@ -263,20 +263,17 @@ namespace FentaRo.Droid
 
                 List<Articles> LIST = new List<Articles>();
 
-                //if one is true add all churches
-                if (one)
+                if (churches)
                 {
                     LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11212).ToList()); //add Churches
                 }
 
-                //if two is true add all monasteries
-                if (two)
+                if (monasteries)
                 {
                     LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11201).ToList()); //add Monasteries
                 }
 
-                //if three is true add all rests
-                if (three)
+                if (rests)
                 {
                     LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11288).ToList()); //add Rests
                 }
@@ -288,24 +285,21 @@ namespace FentaRo.Droid
 
                     if (_currentLocation != null && km > 0) //if gps of user is on and km is greater than N(one)
                     {
-                        double latit = 0;
-                        double longit = 0;
+                        double latitude = 0;
+                        double longitude = 0;
 
                         //find lat and long for destination and calculate the distance
                         if (!string.IsNullOrWhiteSpace(item.Longtitude))
                         {
-                            // Coordinates are parsed swapped (Longtitude into latit, Latitude into
-                            // longit) and passed to GetDistance in the same swapped order as the
-                            // user's position; keep both sides consistent if changing either.
-                            latit = double.Parse(item.Longtitude, CultureInfo.InvariantCulture);
+                            longitude = double.Parse(item.Longtitude, CultureInfo.InvariantCulture);
                         }
 
                         if (!string.IsNullOrWhiteSpace(item.Latitude))
                         {
-                            longit = double.Parse(item.Latitude, CultureInfo.InvariantCulture);
+                            latitude = double.Parse(item.Latitude, CultureInfo.InvariantCulture);
                         }
 
-                        var distance = HelperFunctions.GetDistance(_currentLocation.Longitude, _currentLocation.Latitude, latit, longit, 'K');
+                        var distance = HelperFunctions.GetDistance(_currentLocation.Longitude, _currentLocation.Latitude, longitude, latitude, 'K');
 
                         // e.g. 3.2 km becomes 3200 m to compare with the metre values from
                         // ReturnKMFromIndex.
@@ -319,10 +313,10 @@ namespace FentaRo.Droid
                             Convert.ToDouble(item.Longtitude, CultureInfo.InvariantCulture)));
                             markerForChurch.SetTitle(item.Title);
                             markerForChurch.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.MarkerDrawable));
-                            var x = map.AddMarker(markerForChurch);
+                            var marker = map.AddMarker(markerForChurch);
                             // Links marker id to its article so the info-window click can open it;
                             // dict is never cleared, so ids must stay unique.
-                            dict.Add(x.Id, item);
+                            dict.Add(marker.Id, item);
                         }
 
                     }
@@ -333,8 +327,8 @@ namespace FentaRo.Droid
                         Convert.ToDouble(item.Longtitude, CultureInfo.InvariantCulture)));
                         markerForChurch.SetTitle(item.Title);
                         markerForChurch.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.MarkerDrawable));
-                        var x = map.AddMarker(markerForChurch);
-                        dict.Add(x.Id, item);
+                        var marker = map.AddMarker(markerForChurch);
+                        dict.Add(marker.Id, item);
 
 
                     }
@@ -357,7 +351,6 @@ namespace FentaRo.Droid
         }
 
 
-        #region x
         /// <summary>
         /// Setup map with view of greece
         /// </summary>
@@ -473,8 +466,6 @@ namespace FentaRo.Droid
                 fragTx.Commit();
             }
         }
-
-        #endregion
 
         #endregion
         public override bool OnNavigateUp()

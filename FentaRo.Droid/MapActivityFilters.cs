@@ -16,7 +16,7 @@ namespace FentaRo.Droid
     [Activity(Theme = "@style/myDialog")]
     public class MapActivityFilters : Activity
     {
-        private Spinner Categoriesspinner;
+        private Spinner Kilometerspinner;
         private Spinner Positionspinner;
 
         private CheckBox Category1;
@@ -40,7 +40,7 @@ namespace FentaRo.Droid
             // fewer fields makes OnCreate throw.
             var initialParameters = Intent.GetStringExtra("InitialParameters").Split(',');
 
-            Categoriesspinner = FindViewById<Spinner>(Resource.Id.Kilometer);
+            Kilometerspinner = FindViewById<Spinner>(Resource.Id.Kilometer);
             Positionspinner = FindViewById<Spinner>(Resource.Id.Kilometer);
 
             Category1 = FindViewById<CheckBox>(Resource.Id.Category1);
@@ -70,7 +70,7 @@ namespace FentaRo.Droid
             Cancel.Text = JalbeNex.Resources.AppResources.FiltersCancelText;
 
             PopulateSpinner();
-            Categoriesspinner.SetSelection(Convert.ToInt32(initialParameters[3]));
+            Kilometerspinner.SetSelection(Convert.ToInt32(initialParameters[3]));
         }
 
         void Cancel_Click(object sender, EventArgs e)
@@ -89,7 +89,7 @@ namespace FentaRo.Droid
             var parameter = Category1.Checked + "," +
                             Category2.Checked + "," +
                             Category3.Checked + "," +
-                            Categoriesspinner.SelectedItemId;
+                            Kilometerspinner.SelectedItemId;
 
             var returnIntent = new Intent(this, typeof(MapActivity));
             returnIntent.PutExtra("parameter", parameter);
@@ -99,12 +99,12 @@ namespace FentaRo.Droid
 
         void PopulateSpinner()
         {
-            Categoriesspinner.ItemSelected += spinner_ItemSelected;
+            Kilometerspinner.ItemSelected += spinner_ItemSelected;
 
             // The option order fixes the indices the caller receives: 0→"5", 1→"10", 2→"50",
             // 3→"100".
             var adapter = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleDropDownItem1Line, new[] { "5", "10", "50", "100" });
-            Categoriesspinner.Adapter = adapter;
+            Kilometerspinner.Adapter = adapter;
         }
 
         void PopulateUI()

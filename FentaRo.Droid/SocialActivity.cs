@@ -160,9 +160,9 @@ namespace FentaRo.Droid
             string strPath = "https://www.googleapis.com/oauth2/v1/userinfo?access_token=" + access_token;
             try
             {
-                using (WebClient xyz = new WebClient())
+                using (WebClient client = new WebClient())
                 {
-                    strResult = await xyz.DownloadStringTaskAsync(new Uri(strPath));
+                    strResult = await client.DownloadStringTaskAsync(new Uri(strPath));
                     System.Console.WriteLine("downloaded");
                 }
             }
@@ -191,9 +191,9 @@ namespace FentaRo.Droid
             string strPath = "https://www.googleapis.com/oauth2/v1/userinfo?access_token=" + accessTokenValue;
             try
             {
-                using (WebClient xyz = new WebClient())
+                using (WebClient client = new WebClient())
                 {
-                    strResult = await xyz.DownloadStringTaskAsync(new Uri(strPath));
+                    strResult = await client.DownloadStringTaskAsync(new Uri(strPath));
                     System.Console.WriteLine("downloaded");
                 }
             }
