@@ -99,7 +99,7 @@ namespace Tests
             Assert.True(Store(db => db.InsertTours(points)));
 
             Assert.Equal(new[] { "Meteora", "Paros" }, Store(db => db.GetUserTours("7", "el_GR").Select(t => t.Title).ToList()));
-            Assert.Equal(new[] { "a", "b" }, Store(db => db.GetUserToursDayX("7", "el_GR", "1", "5").Select(t => t.PointID).OrderBy(p => p).ToList()));
+            Assert.Equal(new[] { "a", "b" }, Store(db => db.GetUserToursDayByTourID("7", "el_GR", "1", "5").Select(t => t.PointID).OrderBy(p => p).ToList()));
             Assert.Equal(3, Store(db => db.GetUserToursByTourID("7", "el_GR", "5").Count()));
             Assert.Null(Store(db => db.GetUserToursDay("7", "en_US", "1")));
 

@@ -313,12 +313,12 @@ namespace JalbeNex.Data
             }
         }
 
-        public Articles GetArticlesByID(string IDs)
+        public Articles GetArticlesByID(string ArticleID)
         {
             lock (locker)
             {
                 // The article's row in the app's current language. Errors here are not caught.
-                Articles article = database.Table<Articles>().Where(x => x.ArticleID == IDs).Where(x => x.LaguageCode == Resources.AppResources.LanguageCode).FirstOrDefault();
+                Articles article = database.Table<Articles>().Where(x => x.ArticleID == ArticleID).Where(x => x.LaguageCode == Resources.AppResources.LanguageCode).FirstOrDefault();
                 return article;
             }
         }
@@ -657,7 +657,7 @@ namespace JalbeNex.Data
             }
         }
 
-        public List<Tour> GetUserToursDayX(string UserID, string LangCode, string DayID, string TourID)
+        public List<Tour> GetUserToursDayByTourID(string UserID, string LangCode, string DayID, string TourID)
         {
             lock (locker)
             {

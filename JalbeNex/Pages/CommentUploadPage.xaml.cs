@@ -155,15 +155,15 @@ namespace JalbeNex.Pages
                             // Ids are passed in tour, day, point order, then the note text. This
                             // differs from the constructor's point-first parameter order.
                             string [] paras = {TourID, DayID.ToString(), PointID, EditorEntry.Text};
-                            string test = "";
+                            string result = "";
                             try {
-                                test = await DependencyService.Get<IRestWebService>().GetJsonString(Constants.AuthToken, ServiceUris.AddItineraryNoteuri(paras) );                            }
+                                result = await DependencyService.Get<IRestWebService>().GetJsonString(Constants.AuthToken, ServiceUris.AddItineraryNoteuri(paras) );                            }
                             catch {}
 
                             // The service reply is compared with a JSON-encoded string, quotes
                             // included. Any other reply counts as failure, including the empty
                             // value left when the call throws.
-                            if (test == "\"success\"")
+                            if (result == "\"success\"")
                             {
                                 await DisplayAlert(AppResources.CommentsTitle, AppResources.CommentsSendAlertSuccess, AppResources.NoConnectivityAlertOK);
                                 // The page closes only after the success alert is dismissed. On

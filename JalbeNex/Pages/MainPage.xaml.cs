@@ -136,8 +136,8 @@ namespace JalbeNex.Pages
 #endregion
 
 #region Attach TapGestureRecognizer to MenuIconGrids
-            TapGestureRecognizer tapgedurerecognizer2 = new TapGestureRecognizer();
-            tapgedurerecognizer2.Tapped += async (s,e)=> {
+            TapGestureRecognizer tapgesturerecognizer2 = new TapGestureRecognizer();
+            tapgesturerecognizer2.Tapped += async (s,e)=> {
                 Grid tmpg = (Grid)s;
 
                 // The tile grids set BindingContext to their own names in the XAML. A name not
@@ -163,10 +163,10 @@ namespace JalbeNex.Pages
             };
             // One recognizer is shared by all four tiles, each identified by its BindingContext
             // string.
-            DestinationGrid.GestureRecognizers.Add(tapgedurerecognizer2);
-            MapDestinationGrid.GestureRecognizers.Add(tapgedurerecognizer2);
-            RoutesGrid.GestureRecognizers.Add(tapgedurerecognizer2);
-            CalendarGrid.GestureRecognizers.Add(tapgedurerecognizer2);
+            DestinationGrid.GestureRecognizers.Add(tapgesturerecognizer2);
+            MapDestinationGrid.GestureRecognizers.Add(tapgesturerecognizer2);
+            RoutesGrid.GestureRecognizers.Add(tapgesturerecognizer2);
+            CalendarGrid.GestureRecognizers.Add(tapgesturerecognizer2);
             #endregion
 
             BGImage.Aspect = Aspect.AspectFill;

@@ -462,14 +462,14 @@ namespace JalbeNex.Pages
             if (UserID == null)
             {
                 var temp = App.SQLiteDatabase.GetEvents(AppResources.LanguageCode).ToList();
-                var news = new ObservableCollection<Event>(App.SQLiteDatabase.GetEvents(AppResources.LanguageCode).ToList());
-                return news;
+                var events = new ObservableCollection<Event>(App.SQLiteDatabase.GetEvents(AppResources.LanguageCode).ToList());
+                return events;
             }
             else
             {
                 string currlangcode = AppResources.LanguageCode;
-                var news = new ObservableCollection<Event>(App.SQLiteDatabase.GetEventsByUserID(UserID, currlangcode).ToList());
-                return news;
+                var events = new ObservableCollection<Event>(App.SQLiteDatabase.GetEventsByUserID(UserID, currlangcode).ToList());
+                return events;
             }
         }
 
@@ -491,10 +491,10 @@ namespace JalbeNex.Pages
 
         async void MenuCameraButton_Clicked(object sender, EventArgs e)
         {
-            string CurrentOrg = App.SQLiteDatabase.GetApplicationSetting("UserName").Description.ToString();
+            string UserName = App.SQLiteDatabase.GetApplicationSetting("UserName").Description.ToString();
             // An empty UserName setting means nobody is signed in. The camera opens only for a
             // signed-in user.
-            if (CurrentOrg != "")
+            if (UserName != "")
             {
                 DependencyService.Get<IMediaCamera>().GetCameraImage();
             }

@@ -41,13 +41,13 @@ namespace JalbeNex.Pages
 
 				this.ToolbarItems.Add(toolbaritemCamera);
 
-				var tapPhotoGalleryGesture = new TapGestureRecognizer();
+				var tapBottomMenuGesture = new TapGestureRecognizer();
 
 				// One recognizer is shared by the three bottom buttons. The tapped button is told
 				// apart by its BindingContext, which must be the button's own name as a string. A
 				// button with any other BindingContext does nothing, and a non-string one throws
 				// on the cast.
-				tapPhotoGalleryGesture.Tapped += async (s, e) =>
+				tapBottomMenuGesture.Tapped += async (s, e) =>
 				{
 					var bottomMenu = (StackLayout)s;
 
@@ -79,9 +79,9 @@ namespace JalbeNex.Pages
 					}
 				};
 
-				this.BottomMenuHomeButton.GestureRecognizers.Add(tapPhotoGalleryGesture);
-				this.BottomMenuMapButton.GestureRecognizers.Add(tapPhotoGalleryGesture);
-				this.BottomMenuMenuButton.GestureRecognizers.Add(tapPhotoGalleryGesture);
+				this.BottomMenuHomeButton.GestureRecognizers.Add(tapBottomMenuGesture);
+				this.BottomMenuMapButton.GestureRecognizers.Add(tapBottomMenuGesture);
+				this.BottomMenuMenuButton.GestureRecognizers.Add(tapBottomMenuGesture);
 			}
 			else
 			{

@@ -49,18 +49,18 @@ namespace JalbeNex.Pages
                 {
                     // The cast holds because this recognizer is only added to the three
                     // StackLayout buttons below.
-                    StackLayout lbl = (StackLayout)s;
+                    StackLayout stackLayout = (StackLayout)s;
 
                     // One recognizer serves all three bottom buttons; the XAML sets each button's
                     // BindingContext to a plain string of its own name, and that string picks the
                     // action. Renaming a button's BindingContext in the XAML without changing it
                     // here leaves that button doing nothing.
-                    if (lbl.BindingContext.ToString() == "BottomMenuHomeButton")
+                    if (stackLayout.BindingContext.ToString() == "BottomMenuHomeButton")
                     {
                         // Going home clears the whole navigation stack down to its root page.
                         await Navigation.PopToRootAsync();
                     }
-                    else if (lbl.BindingContext.ToString() == "BottomMenuMapButton")
+                    else if (stackLayout.BindingContext.ToString() == "BottomMenuMapButton")
                     {
                         // Without a connection the user gets an alert and the map is not opened;
                         // nothing is retried later.
@@ -73,7 +73,7 @@ namespace JalbeNex.Pages
                             DependencyService.Get<IPlatformMaps>().OpenMapPage();
                         }
                     }
-                    else if (lbl.BindingContext.ToString() == "BottomMenuMenuButton")
+                    else if (stackLayout.BindingContext.ToString() == "BottomMenuMenuButton")
                     {
                         // The menu page is pushed on top of this page, so back returns here.
                         await Navigation.PushAsync(new MenuNavigationPage());

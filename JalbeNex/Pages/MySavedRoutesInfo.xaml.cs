@@ -56,13 +56,13 @@ namespace JalbeNex.Pages
                 // does nothing, and a null context throws on ToString.
                 tap.Tapped += async (s, e) =>
                 {
-                    StackLayout l = (StackLayout)s;
-                    if (l.BindingContext.ToString() == "BottomMenuHomeButton")
+                    StackLayout stackLayout = (StackLayout)s;
+                    if (stackLayout.BindingContext.ToString() == "BottomMenuHomeButton")
                     {
                         await Navigation.PopToRootAsync();
                     }
 
-                    if (l.BindingContext.ToString() == "BottomMenuMapButton")
+                    if (stackLayout.BindingContext.ToString() == "BottomMenuMapButton")
                     {
                         // The map page opens only when the device reports a connection. Otherwise
                         // the user just sees the alert.
@@ -76,7 +76,7 @@ namespace JalbeNex.Pages
                         }
                     }
 
-                    if (l.BindingContext.ToString() == "BottomMenuMenuButton")
+                    if (stackLayout.BindingContext.ToString() == "BottomMenuMenuButton")
                     {
                         await Navigation.PushAsync(new MenuNavigationPage());
                     }
@@ -207,9 +207,9 @@ namespace JalbeNex.Pages
 
         async void DownloadUserArticles(string UserID)
         {
-            string c = App.SQLiteDatabase.GetApplicationSetting("Credentials").Description;
+            string credentials = App.SQLiteDatabase.GetApplicationSetting("Credentials").Description;
             string MyJsonString = "";
-            MyJsonString = await DependencyService.Get<IRestWebService>().GetJsonString(c, ServiceUris.UserCalendarEventsServiceUri(UserID));
+            MyJsonString = await DependencyService.Get<IRestWebService>().GetJsonString(credentials, ServiceUris.UserCalendarEventsServiceUri(UserID));
             var list = DeserializeJson.DeserializeCalendarEvents(MyJsonString, UserID);
 
 

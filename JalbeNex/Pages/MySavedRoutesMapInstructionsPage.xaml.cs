@@ -135,17 +135,17 @@ namespace JalbeNex.Pages
             }
 
             string[] SplitInstruction;
-            int PointEsitmatedTimeMin;
-            int PointEsitmatedTimeHour;
-            int PointEsitmatedTimeMinSec;
-            string EsiamtedTime;
+            int PointEstimatedTimeHours;
+            int PointEstimatedTimeMinutes;
+            int PointEstimatedTimeRestMinutes;
+            string EstimatedTime;
             StringBuilder Text = new StringBuilder();
             int counter = 0;
             try
             {
                 Action LoadImage=null;
                 
-                var SelectedTour = App.SQLiteDatabase.GetUserToursDayX(UserID, AppResources.LanguageCode, DayID, SelectedTourN.TourID).FirstOrDefault();
+                var SelectedTour = App.SQLiteDatabase.GetUserToursDayByTourID(UserID, AppResources.LanguageCode, DayID, SelectedTourN.TourID).FirstOrDefault();
                 #region التعليمات اليومية
 
                 // PointInstructions holds comma-separated fields. Every field except the last is
@@ -154,15 +154,14 @@ namespace JalbeNex.Pages
                 SplitInstruction = SelectedTour.PointInstructions.Split(',');
                 // PointInstructions تقسم نص التعليمات اليومية 
                 //لجزأين جزء للنص وجزء للوقت المتوقع الذي نفصل بين الجزئين
-                PointEsitmatedTimeHour = Convert.ToInt32(SplitInstruction[SplitInstruction.Length - 1]);
+                PointEstimatedTimeMinutes = Convert.ToInt32(SplitInstruction[SplitInstruction.Length - 1]);
                 //الخاصية الأخيرة تحتوي على الوقت المقدر للوصول للموقع
-                PointEsitmatedTimeMin = PointEsitmatedTimeHour / 60;
+                PointEstimatedTimeHours = PointEstimatedTimeMinutes / 60;
                 // This splits the total minutes into hours and leftover minutes, so 95 gives 1
-                // hour and 35 minutes. PointEsitmatedTimeHour holds the total minutes and
-                // PointEsitmatedTimeMin holds the hours.
-                PointEsitmatedTimeMinSec = PointEsitmatedTimeHour - (PointEsitmatedTimeMin * 60);
-                EsiamtedTime = AppResources.SavedRoutesEstimatedTime + ": " + PointEsitmatedTimeMin + " " + AppResources.SavedRoutesEstimatedTimeHours + " "
-                    + PointEsitmatedTimeMinSec + " " + AppResources.SavedRoutesEstimatedTimeMinutes;
+                // hour and 35 minutes.
+                PointEstimatedTimeRestMinutes = PointEstimatedTimeMinutes - (PointEstimatedTimeHours * 60);
+                EstimatedTime = AppResources.SavedRoutesEstimatedTime + ": " + PointEstimatedTimeHours + " " + AppResources.SavedRoutesEstimatedTimeHours + " "
+                    + PointEstimatedTimeRestMinutes + " " + AppResources.SavedRoutesEstimatedTimeMinutes;
 
                 #region  الوقت المتوقع
                 foreach (string Instruction in SplitInstruction)
@@ -186,7 +185,7 @@ namespace JalbeNex.Pages
                 var formattedString = new FormattedString();
                 formattedString.Spans.Add(new Span() { Text = AppResources.SavedRoutesInstructions + ":" + Environment.NewLine + Environment.NewLine, ForegroundColor = Color.Black, FontAttributes = FontAttributes.Bold});
                 formattedString.Spans.Add(new Span() { Text = Text.ToString(), ForegroundColor = Color.Gray });
-                formattedString.Spans.Add(new Span() { Text = EsiamtedTime, ForegroundColor = Color.Black, FontAttributes = FontAttributes.Bold });
+                formattedString.Spans.Add(new Span() { Text = EstimatedTime, ForegroundColor = Color.Black, FontAttributes = FontAttributes.Bold });
 
                 // PointImage is a path relative to the portal base URL. new Uri throws if the
                 // combined string is not an absolute URI, and that exception ends in the catch

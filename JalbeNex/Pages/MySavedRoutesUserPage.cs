@@ -142,7 +142,7 @@ namespace JalbeNex.Pages
             // would rank above "10". First() throws if the tour has no saved rows for this user
             // and language.
             var TourHighestDayID = UserToursByTourID.OrderByDescending(t => Convert.ToInt32(t.DayID)).First();
-            List<TourDay> toyrDayList = new List<TourDay>();
+            List<TourDay> tourDayList = new List<TourDay>();
             // One entry is made for every day number from 1 to the highest, gaps included: saved
             // days "1", "3" and "10" give ten rows, Day 1 to Day 10.
             for (int i = 1; i <= Convert.ToInt32(TourHighestDayID.DayID); i++)
@@ -150,9 +150,9 @@ namespace JalbeNex.Pages
                 var OneTourDay = new TourDay();
                 OneTourDay.Day  = AppResources.SavedRoutesDay + " " + i.ToString();
                 OneTourDay.DayID = i;
-                toyrDayList.Add(OneTourDay);
+                tourDayList.Add(OneTourDay);
             }
-            Listoula.ItemsSource = toyrDayList;
+            Listoula.ItemsSource = tourDayList;
             Listoula.HasUnevenRows = false;
             Listoula.SeparatorVisibility = SeparatorVisibility.Default;
             Listoula.SeparatorColor = Color.White;

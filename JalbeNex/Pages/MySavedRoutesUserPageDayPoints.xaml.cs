@@ -88,9 +88,9 @@ namespace JalbeNex.Pages
                         AppResources.NoConnectivityAlertOK);
                     }
                 };
-                var toolbaritemCameraapge = new ToolbarItem();
-                toolbaritemCameraapge.Clicked += MenuCameraButton_Clicked;
-                toolbaritemCameraapge.Text = AppResources.MenuCameraButtonText;
+                var toolbaritemCameraPage = new ToolbarItem();
+                toolbaritemCameraPage.Clicked += MenuCameraButton_Clicked;
+                toolbaritemCameraPage.Text = AppResources.MenuCameraButtonText;
                 var toolbaritemMenuPage = new ToolbarItem { Text = AppResources.BottomMenuMenu };
                 toolbaritemMenuPage.Clicked += async (s, e) =>
                 {
@@ -99,12 +99,12 @@ namespace JalbeNex.Pages
 
                 toolbaritemHomePage.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/home.png");
                 toolbaritemMapPage.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/map.png");
-                toolbaritemCameraapge.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
+                toolbaritemCameraPage.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/camera.png");
                 toolbaritemMenuPage.Icon = (FileImageSource)ImageSource.FromFile("Assets/menu/menu.png");
 
                 ToolbarItems.Add(toolbaritemHomePage);
                 ToolbarItems.Add(toolbaritemMapPage);
-                ToolbarItems.Add(toolbaritemCameraapge);
+                ToolbarItems.Add(toolbaritemCameraPage);
                 ToolbarItems.Add(toolbaritemMenuPage);
 
             }
@@ -115,7 +115,7 @@ namespace JalbeNex.Pages
             List<Tour> _UserTours = new List<Tour>();
             // Stops are limited to this user, the current language code, the given day and the
             // given tour.
-            _UserTours = App.SQLiteDatabase.GetUserToursDayX(UserID, AppResources.LanguageCode, DayID, UserTour.TourID).ToList();
+            _UserTours = App.SQLiteDatabase.GetUserToursDayByTourID(UserID, AppResources.LanguageCode, DayID, UserTour.TourID).ToList();
             foreach (var item in _UserTours)
             {
                 if (item.IsArticle == 1)

@@ -12,7 +12,7 @@ namespace JalbeNex.Pages
             img = new Image();
 
             // Not awaited, so the page is built and shown before the image deletion finishes.
-            Lala();
+            DeleteAllLocalImages();
 
             var stack = new StackLayout { Padding = new Thickness(0, 20, 0, 0) };
             stack.Children.Add(img);
@@ -20,7 +20,7 @@ namespace JalbeNex.Pages
             Content = stack;
         }
 
-        private async void Lala()
+        private async void DeleteAllLocalImages()
         {
             // DependencyService returns null when no platform implementation is registered, and
             // this call then throws.
