@@ -218,8 +218,8 @@ namespace FentaRo.Droid
 				{
 					_map.MyLocationEnabled = true;
 
-					// Starts centred on 37.9837, 23.7293 with about a 250 km radius in view.
-					LatLng ll = new LatLng(37.9837, 23.7293);
+					// Starts centred on Athens with about a 250 km radius in view.
+					LatLng ll = new LatLng(Coordinates.AthensCenterLatitude, Coordinates.AthensCenterLongitude);
 					CameraPosition.Builder builder = CameraPosition.InvokeBuilder();
 					builder.Target(ll);
 					builder.Zoom(SetRadius (250000, ll));

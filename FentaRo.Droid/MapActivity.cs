@@ -265,17 +265,17 @@ namespace FentaRo.Droid
 
                 if (churches)
                 {
-                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11212).ToList()); //add Churches
+                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, (int)Constants.ReligiousTypes.Church).ToList()); //add Churches
                 }
 
                 if (monasteries)
                 {
-                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11201).ToList()); //add Monasteries
+                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, (int)Constants.ReligiousTypes.Monastery).ToList()); //add Monasteries
                 }
 
                 if (rests)
                 {
-                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, 11288).ToList()); //add Rests
+                    LIST.AddRange(App.SQLiteDatabase.GetArticlesByType(AppResources.LanguageCode, (int)Constants.ReligiousTypes.Mosque).ToList()); //add Rests
                 }
 
 
@@ -365,7 +365,7 @@ namespace FentaRo.Droid
                     _map.MyLocationEnabled = true;
 
                     // Initial camera target in central Athens, framed for a 250 km radius.
-                    LatLng position = new LatLng(37.9837, 23.7293);
+                    LatLng position = new LatLng(Coordinates.AthensCenterLatitude, Coordinates.AthensCenterLongitude);
 
                     var builder = CameraPosition.InvokeBuilder();
                     builder.Target(position);

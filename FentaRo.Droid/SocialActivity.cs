@@ -278,7 +278,7 @@ namespace FentaRo.Droid
         {
             try
             {
-                var authToken = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", Constants.AdminEmail, Constants.AdminPass)));
+                var authToken = Constants.AuthToken;
                 var parameters = new[] { Constants.CompanyID, Email };
                 string logins = "";
                 JToken token;

@@ -219,7 +219,7 @@ namespace JalbeNex.Pages
                 {
                     string strCredentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", this.UsernameEntry.Text, this.PasswordEntry.Text)));
 
-                    string[] url = new string[] { "10154", this.UsernameEntry.Text };
+                    string[] url = new string[] { Constants.CompanyID, this.UsernameEntry.Text };
                                
                     string requestResult = "";
                     string userPortraitUrl = "";

@@ -279,7 +279,7 @@ namespace JalbeNex.Pages
                 var SeperatorLine = new StackLayout();
                 SeperatorLine.HeightRequest = 1;
                 SeperatorLine.HorizontalOptions = LayoutOptions.FillAndExpand;
-                SeperatorLine.BackgroundColor = Color.FromHex("d3d3d3");
+                SeperatorLine.BackgroundColor = Styles.Colors.LightGrayDivider;
                 return SeperatorLine;
             }
 
@@ -314,7 +314,7 @@ namespace JalbeNex.Pages
                 var CalendarEventDestinationBorder = new StackLayout();
                 CalendarEventDestinationBorder.HeightRequest = 1;
                 CalendarEventDestinationBorder.HorizontalOptions = LayoutOptions.FillAndExpand;
-                CalendarEventDestinationBorder.BackgroundColor = Color.FromHex("d3d3d3");
+                CalendarEventDestinationBorder.BackgroundColor = Styles.Colors.LightGrayDivider;
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventDestination);
                 MoreInfoDestinationLabel.Children.Add(CalendarEventDestinationBorder);
@@ -330,7 +330,7 @@ namespace JalbeNex.Pages
                 var CalendarEventTypeBorder = new StackLayout();
                 CalendarEventTypeBorder.HeightRequest = 1;
                 CalendarEventTypeBorder.HorizontalOptions = LayoutOptions.FillAndExpand;
-                CalendarEventTypeBorder.BackgroundColor = Color.FromHex("d3d3d3");
+                CalendarEventTypeBorder.BackgroundColor = Styles.Colors.LightGrayDivider;
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventType);
                 MoreInfoDestinationLabel.Children.Add(CalendarEventTypeBorder);
@@ -348,7 +348,7 @@ namespace JalbeNex.Pages
                 var CalendarEventPeriodicBorder = new StackLayout();
                 CalendarEventPeriodicBorder.HeightRequest = 1;
                 CalendarEventPeriodicBorder.HorizontalOptions = LayoutOptions.FillAndExpand;
-                CalendarEventPeriodicBorder.BackgroundColor = Color.FromHex("d3d3d3");
+                CalendarEventPeriodicBorder.BackgroundColor = Styles.Colors.LightGrayDivider;
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventPeriodic);
                 MoreInfoDestinationLabel.Children.Add(CalendarEventPeriodicBorder);
@@ -365,7 +365,7 @@ namespace JalbeNex.Pages
                 var CalendarEventOrganizerBorder = new StackLayout();
                 CalendarEventOrganizerBorder.HeightRequest = 1;
                 CalendarEventOrganizerBorder.HorizontalOptions = LayoutOptions.FillAndExpand;
-                CalendarEventOrganizerBorder.BackgroundColor = Color.FromHex("d3d3d3");
+                CalendarEventOrganizerBorder.BackgroundColor = Styles.Colors.LightGrayDivider;
 
                 MoreInfoDestinationLabel.Children.Add(CalendarEventOrganizer);
                 MoreInfoDestinationLabel.Children.Add(CalendarEventOrganizerBorder);

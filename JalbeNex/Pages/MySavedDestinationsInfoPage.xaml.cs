@@ -230,7 +230,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
                 moreInfoStack.Children.Add(labelMoreInfoParking);
@@ -251,7 +251,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -273,7 +273,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
                 moreInfoStack.Children.Add(labelMoreInfoAccess);
@@ -294,7 +294,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -318,7 +318,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
                 moreInfoStack.Children.Add(labelMoreInfoUnesco);
@@ -339,7 +339,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -361,7 +361,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
                 moreInfoStack.Children.Add(labelMoreInfoOther);
@@ -382,7 +382,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -404,7 +404,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -426,7 +426,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -448,7 +448,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -470,7 +470,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -492,7 +492,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -531,7 +531,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 
@@ -570,7 +570,7 @@ namespace JalbeNex.Pages
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromHex("d3d3d3")
+                    BackgroundColor = Colors.LightGrayDivider
                 };
 
 

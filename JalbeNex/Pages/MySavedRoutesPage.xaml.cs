@@ -330,7 +330,7 @@ namespace JalbeNex.Pages
                     var userSavedPoint = new UserSavedPoints
                     {
                         ID = tour.TourIDLaguageCodeDayIDPointID,
-                        HasPassed = 0
+                        HasPassed = UserSavedPoints.Unknown
                     };
                     list.Add(userSavedPoint);
                 }

@@ -350,7 +350,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(ParkingContent);
@@ -373,7 +373,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(CityContent);
@@ -396,7 +396,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(AccessContent);
@@ -419,7 +419,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(OpeningHoursContent);
@@ -444,7 +444,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(UnescoContent);
@@ -467,7 +467,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(TypeContent);
@@ -490,7 +490,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(OtherNamesContent);
@@ -513,7 +513,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(OtherNamesContent);
@@ -535,7 +535,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(ProtectedByContent);
@@ -558,7 +558,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(MetropolisContent);
@@ -580,7 +580,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(DestinationContent);
@@ -602,7 +602,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(CelebratedOnContent);
@@ -627,7 +627,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(ProskynhmaContent);
@@ -669,7 +669,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(showSiteButton);
@@ -709,7 +709,7 @@ namespace JalbeNex.Pages
                   {
                       HeightRequest = 1,
                       HorizontalOptions = LayoutOptions.FillAndExpand,
-                      BackgroundColor = Color.FromHex("d3d3d3")
+                      BackgroundColor = Colors.LightGrayDivider
                   };
 
                   stack.Children.Add(showMapButton);
