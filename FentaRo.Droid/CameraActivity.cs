@@ -248,7 +248,6 @@ namespace FentaRo.Droid
                     // Confirming stores the record for a later upload and closes the screen.
                     // Declining closes it without storing anything.
                     JalbeNex.App.SQLiteDatabase.InsertImage(Data);
-                    var images = JalbeNex.App.SQLiteDatabase.GetImages().ToList();
                     this.Finish();
                 })
                 .SetNegativeButton(JalbeNex.Resources.AppResources.CameraActivityNoNetworkNo, (sender3, args) => { this.Finish(); })
@@ -321,7 +320,6 @@ namespace FentaRo.Droid
                 .SetPositiveButton(JalbeNex.Resources.AppResources.CameraActivityNoNetworkYes, (sender2, args) =>
                 {
                     JalbeNex.App.SQLiteDatabase.InsertImage(Data);
-                    var images = JalbeNex.App.SQLiteDatabase.GetImages().ToList();
                     this.Finish();
                 })
                 .SetNegativeButton(JalbeNex.Resources.AppResources.CameraActivityNoNetworkNo, (sender3, args) => { this.Finish(); })

@@ -240,7 +240,7 @@ namespace FentaRo.Droid
                 if (((string)token.SelectToken("exception") == null) || ((string)token.SelectToken("exception") == ""))
                 {
                     var appSettings = new List<ApplicationSettings>();
-                    appSettings.Add(new ApplicationSettings { ID = "Credentials", Description = authToken.ToString() });
+                    appSettings.Add(new ApplicationSettings { ID = "Credentials", Description = authToken });
                     appSettings.Add(new ApplicationSettings { ID = "UserName", Description = FirstName + " " + LastName });
                     appSettings.Add(new ApplicationSettings { ID = "Password", Description = "" });
                     appSettings.Add(new ApplicationSettings { ID = "UserEmail", Description = Email });
@@ -296,7 +296,7 @@ namespace FentaRo.Droid
                 if (((string)token.SelectToken("exception") == null) || ((string)token.SelectToken("exception") == ""))
                 {
                     var appSettings = new List<ApplicationSettings>();
-                    appSettings.Add(new ApplicationSettings { ID = "Credentials", Description = authToken.ToString() });
+                    appSettings.Add(new ApplicationSettings { ID = "Credentials", Description = authToken });
                     appSettings.Add(new ApplicationSettings { ID = "UserName", Description = FirstName + " " + LastName });
                     appSettings.Add(new ApplicationSettings { ID = "Password", Description = "" });
                     appSettings.Add(new ApplicationSettings { ID = "UserEmail", Description = Email });

@@ -33,7 +33,7 @@ namespace FentaRo.Droid.DependencyServices
 				var client = new RestClient (Uri);
 				var request = new RestRequest (ServiceUri, Method.GET);
 				request.AddHeader("Authorization", "Basic " + AuthToken);
-				var response = (RestResponse)client.Execute(request);
+				var response = client.Execute(request);
 				var content = response.Content;
 
 				await Task.Run(() =>
@@ -84,7 +84,7 @@ namespace FentaRo.Droid.DependencyServices
 
 				try
 				{
-					var response = (RestResponse)client.Execute (request);
+					var response = client.Execute (request);
 					var content = response.Content;
 
 					// A request that failed on the network or with an HTTP error, or a body of "0",

@@ -122,9 +122,9 @@ namespace JalbeNex.Pages
 
             // The page icon is set per platform, and only Android gets a named image file.
             Device.OnPlatform(
-                iOS: () => this.Icon = (FileImageSource)(""),
+                iOS: () => this.Icon = "",
                 Android: () => this.Icon = "menuicon.png",
-                WinPhone: () => this.Icon = (FileImageSource)("")
+                WinPhone: () => this.Icon = ""
             );
 
             // Each language button has its own handler, which stores that language's code; the
@@ -169,7 +169,6 @@ namespace JalbeNex.Pages
                 //Problem with first page on Android
                 try
                 {
-                    var existingPages = Navigation.NavigationStack.Count;
                     // The new NavigationPage wrapping a fresh MainPage is inserted below the
                     // current root, and PopToRootAsync then drops every page above it. The main
                     // page is therefore rebuilt after SetLocale has run, rather than reusing the
@@ -208,7 +207,6 @@ namespace JalbeNex.Pages
                 //Problem with first page on Android
                 try
                 {
-                    var existingPages = Navigation.NavigationStack.Count;
                     Navigation.InsertPageBefore(new NavigationPage(new MainPage()) { Title = AppResources.NORREZA, BarBackgroundColor = Colors.MenuBackgroundGrayBlue }, Navigation.NavigationStack[0]);
                     await Navigation.PopToRootAsync();
                 }
@@ -239,7 +237,6 @@ namespace JalbeNex.Pages
                 //Problem with first page on Android
                 try
                 {
-                    var existingPages = Navigation.NavigationStack.Count;
                     Navigation.InsertPageBefore(new NavigationPage(new MainPage()) { Title = AppResources.NORREZA, BarBackgroundColor = Colors.MenuBackgroundGrayBlue }, Navigation.NavigationStack[0]);
                     await Navigation.PopToRootAsync();
                 }
@@ -270,7 +267,6 @@ namespace JalbeNex.Pages
                 //Problem with first page on Android
                 try
                 {
-                    var existingPages = Navigation.NavigationStack.Count;
                     Navigation.InsertPageBefore(new NavigationPage(new MainPage()) { Title = AppResources.NORREZA, BarBackgroundColor = Colors.MenuBackgroundGrayBlue }, Navigation.NavigationStack[0]);
                     await Navigation.PopToRootAsync();
                 }
@@ -301,7 +297,6 @@ namespace JalbeNex.Pages
                 //Problem with first page on Android
                 try
                 {
-                    var existingPages = Navigation.NavigationStack.Count;
                     Navigation.InsertPageBefore(new NavigationPage(new MainPage()) { Title = AppResources.NORREZA, BarBackgroundColor = Colors.MenuBackgroundGrayBlue }, Navigation.NavigationStack[0]);
                     await Navigation.PopToRootAsync();
                 }

@@ -251,7 +251,7 @@ namespace JalbeNex.Pages
                             }
 
                             appSettings = new List<Models.ApplicationSettings>();
-                            appSettings.Add(new Models.ApplicationSettings { ID = "Credentials", Description = strCredentials.ToString() });
+                            appSettings.Add(new Models.ApplicationSettings { ID = "Credentials", Description = strCredentials });
                             appSettings.Add(new Models.ApplicationSettings { ID = "UserName", Description = (string)requestResultObject.SelectToken("firstName") + " " + (string)requestResultObject.SelectToken("lastName") });
                             appSettings.Add(new Models.ApplicationSettings { ID = "Password", Description = "" });
                             appSettings.Add(new Models.ApplicationSettings { ID = "UserEmail", Description = this.UsernameEntry.Text });

@@ -461,7 +461,6 @@ namespace JalbeNex.Pages
             // that user's events in that language are loaded.
             if (UserID == null)
             {
-                var temp = App.SQLiteDatabase.GetEvents(AppResources.LanguageCode).ToList();
                 var events = new ObservableCollection<Event>(App.SQLiteDatabase.GetEvents(AppResources.LanguageCode).ToList());
                 return events;
             }
@@ -475,8 +474,7 @@ namespace JalbeNex.Pages
 
         protected override bool OnBackButtonPressed()
         {
-            var result = base.OnBackButtonPressed();
-            return result;
+            return base.OnBackButtonPressed();
         }
 
         async void MenuSettingsButton_Clicked(object sender, EventArgs e)

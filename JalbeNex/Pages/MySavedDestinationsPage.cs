@@ -343,7 +343,7 @@ namespace JalbeNex.Pages
         {
             // The camera opens only when a UserName is stored; an empty name means an anonymous
             // user, who gets an alert instead.
-            var credentials = ((string)App.SQLiteDatabase.GetApplicationSetting("UserName").Description).ToString();
+            var credentials = App.SQLiteDatabase.GetApplicationSetting("UserName").Description.ToString();
             if (credentials != "")
             {
                 DependencyService.Get<Interfaces.IMediaCamera>().GetCameraImage();

@@ -241,7 +241,7 @@ namespace JalbeNex.Pages
         async void MenuCameraButton_Clicked(object sender, EventArgs e)
         {
             //check user
-            var username = (App.SQLiteDatabase.GetApplicationSetting("UserName").Description).ToString();
+            var username = App.SQLiteDatabase.GetApplicationSetting("UserName").Description.ToString();
             if (username != "")
             {
                 //Camera

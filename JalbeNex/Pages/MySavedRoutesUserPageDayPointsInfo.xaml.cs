@@ -242,12 +242,12 @@ namespace JalbeNex.Pages
 
                 // Only the Unknown and Known values are mapped. Any other stored value leaves the
                 // colour unset and BeenHereImage empty.
-                if (intval == (int)UserSavedPoints.Unknown)
+                if (intval == UserSavedPoints.Unknown)
                 {
                     this.BeenHereButton.BackgroundColor = Colors.LabelGrey;
                     BeenHereImage = "notbeenhere.png";
                 }
-                else if (intval == (int)UserSavedPoints.Known)
+                else if (intval == UserSavedPoints.Known)
                 {
                     this.BeenHereButton.BackgroundColor = Colors.GreenButton;
                     BeenHereImage = "beenhere.png";
@@ -279,18 +279,18 @@ namespace JalbeNex.Pages
                 // Unknown becomes Known, and Known becomes Unknown. The database is written before
                 // the colour and image change, so the button reflects the stored state. Any other
                 // stored value changes nothing.
-                if (intval == (int)UserSavedPoints.Unknown)
+                if (intval == UserSavedPoints.Unknown)
                 {
                     App.SQLiteDatabase.UpdateUserSavedPoints(tour.TourIDLaguageCodeDayIDPointID,
-                                                                (int)UserSavedPoints.Known);
+                                                                UserSavedPoints.Known);
 
                     this.BeenHereButton.BackgroundColor = Colors.GreenButton;
                     BeenHereImage = "beenhere.png";
                 }
-                else if (intval == (int)UserSavedPoints.Known)
+                else if (intval == UserSavedPoints.Known)
                 {
                     App.SQLiteDatabase.UpdateUserSavedPoints(tour.TourIDLaguageCodeDayIDPointID,
-                                                                (int)UserSavedPoints.Unknown);
+                                                                UserSavedPoints.Unknown);
 
                     this.BeenHereButton.BackgroundColor = Colors.LabelGrey;
                     BeenHereImage = "notbeenhere.png";

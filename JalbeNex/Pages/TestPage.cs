@@ -24,7 +24,7 @@ namespace JalbeNex.Pages
         {
             // DependencyService returns null when no platform implementation is registered, and
             // this call then throws.
-            bool res = await DependencyService.Get<IApplicationImages>().DeleteAllLocalImages_WindowsPhone();
+            await DependencyService.Get<IApplicationImages>().DeleteAllLocalImages_WindowsPhone();
         }
     }
 }

@@ -52,7 +52,7 @@ namespace JalbeNex.Pages
                     // The switch keys on each tapped StackLayout's BindingContext string, so the
                     // XAML must set BindingContext on each bottom-menu layout to exactly one of
                     // these names; any other value falls to default and the tap does nothing.
-                    switch (((StackLayout)senderObject).BindingContext.ToString())
+                    switch (senderObject.BindingContext.ToString())
                     {
                         case "BottomMenuHomeButton":
                             await Navigation.PopToRootAsync();
@@ -142,8 +142,6 @@ namespace JalbeNex.Pages
             MyCalendarButton.Clicked += MyCalendarButton_Clicked;
             SavedDestinationsButton.Clicked += SavedDestinationsButton_Clicked;
             SavedRoutesButton.Clicked += SavedRoutesButton_Clicked;
-
-            List<UserSavedPoints> localsavedpoints = App.SQLiteDatabase.SelectUserSavedPoints().ToList();
         }
         /// <summary>
         /// Defers to the default back handling unchanged.
