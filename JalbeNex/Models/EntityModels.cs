@@ -73,7 +73,7 @@ namespace JalbeNex.Models
                 string[] Anatoli = "Άρτα,Ιωάννινα,Καρδίτσα,Κόνιτσα,Μετέωρα & Καλαμπάκα,Όλυμπος - Ελασσόνα,Πάργα,Πρέβεζα – Ζάλογγο,Τρίκαλα".Split(',');
                 string[] Dytiki = "Αγρίνιο,Βοιωτία,Εύβοια,Ιτέα - Άμφισσα,Καρπενήσι,Ναύπακτος".Split(',');
                 string[] Aigaio = "Λέσβος,Σάμος,Χίος".Split(',');
-                string[] Iomia = "Ζάκυνθος,Ιθάκη,Κέρκυρα,Κεφαλονιά,Λευκάδα".Split(',');
+                string[] Ionia = "Ζάκυνθος,Ιθάκη,Κέρκυρα,Κεφαλονιά,Λευκάδα".Split(',');
                 string[] Kyklades = "Αμοργός,Νάξος,Πάρος,Σαντορίνη,Τήνος".Split(',');
                 string[] Peloponisos = "Αίγιο,Ανδρίτσαινα,Άστρος - Λεωνίδιο,Καλάβρυτα,Καλαμάτα,Κόρινθος - Λουτράκι,Μάνη,Μονεμβασιά,Μυστράς & Σπάρτη,Ναύπλιο".Split(',');
 
@@ -101,7 +101,7 @@ namespace JalbeNex.Models
                 {
                     return 6;
                 }
-                if (Iomia.Contains(Destination))
+                if (Ionia.Contains(Destination))
                 {
                     return 7;
                 }

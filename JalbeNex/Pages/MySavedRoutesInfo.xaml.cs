@@ -144,7 +144,6 @@ namespace JalbeNex.Pages
                 this.ToolbarItems.Add(toolbaritemMenu);
                 #endregion
             }
-            #region Move to Code Behind
 
             // Kept so ShowSite_Clicked can build the tour's web address later.
             LittleTour = SelectedTour;
@@ -184,11 +183,6 @@ namespace JalbeNex.Pages
                 ((ListView)sender).SelectedItem = null;
                 await Navigation.PushAsync(new MySavedDestinationsInfoPage(item,false));
             };
-
-            #endregion
-
-
-
         }
 
         async void ShowSite_Clicked(object sender, EventArgs e)
